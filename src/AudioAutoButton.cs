@@ -1,0 +1,23 @@
+using DradaVia;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class AudioAutoButton : MonoBehaviour
+{
+	private static string DONT_TRIGGER_AUTO_SOUND_TAG = "DontTriggerAutoButtonSound";
+
+	private void LateUpdate()
+	{
+		if (!Umbrella.Instance.Audio.SFXEnabled || !(Umbrella.Instance.Audio.AudioSoundList.AutoButton != null) || !Input.GetMouseButtonDown(0))
+		{
+			return;
+		}
+		GameObject gameObject = EventSystem.current.currentSelectedGameObject;
+		if (!(gameObject != null) || !(gameObject.GetComponent(typeof(Selectable)) != null) || gameObject.CompareTag(DONT_TRIGGER_AUTO_SOUND_TAG))
+		{
+			return;
+		}
+		Umbrella.Instance.Audio.PlayOneShotSFX(Umbrella.Instance.Audio.AudioSoundList.AutoButton, 1f, 2, 1f);
+	}
+}

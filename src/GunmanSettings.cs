@@ -1,0 +1,27 @@
+using UnityEngine;
+using DradaVia.Utils;
+
+
+public class GunmanSettings : MonoSingleton<GunmanSettings>
+{
+    [SerializeField] private Material[] m_gunmanColours = default;
+    [SerializeField] private GameObject m_bulletSprite = default;
+
+    public float ROTATION_SNAP_AMOUNT = 1.0f;
+
+    public GameObject BulletSprite
+    {
+        get { return m_bulletSprite; }
+    }
+    protected override void Init()
+    {
+
+    }
+
+    public Material GetMaterialForColour(Colours colour)
+    {
+        int _index = (int)colour;
+
+        return m_gunmanColours[_index];
+    }
+}

@@ -1,0 +1,29 @@
+/*
+ * Closes the popup from either button; OnRatePressed calls GoToRateUsPage first and then closes.
+ */
+using DradaVia.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using DradaVia;
+
+namespace KWRating.UI
+{
+    public class RatingPopUp : PopUpBase
+    {
+        public void OnNotNowPressed()
+        {
+            Close();
+        }
+
+        public void OnRatePressed()
+        {
+            GoToRateUsPage();
+            Close();
+        }
+
+        private void GoToRateUsPage()
+        {
+            
+        }
+    }
+}

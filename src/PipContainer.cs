@@ -1,0 +1,73 @@
+using DradaVia;
+using DradaVia.UI;
+using DradaVia.Utils;
+using PrilaLia;
+using UnityEngine;
+
+public class PipContainer : MonoBehaviour
+{
+    const string ANIM_EMPY = "Empy";
+    const string ANIM_FILL = "Fill";
+    const string ANIM_BOSSEMPTY = "BossEmpty";
+    const string ANIM_BOSSFILL = "BossFill";
+
+    [SerializeField]
+    GameObject m_pipModel = null;
+
+    GameObject[] m_pips;
+
+    int m_pipIndex = 0;
+
+    void Awake()
+    {
+        int count = MonoSingleton<LevelManager>.Instance.GetCurrentWorldLevelCount();
+        m_pips = new GameObject[count];
+        for (int i = 0; i < count; i++)
+        {
+            m_pips[i] = Instantiate(m_pipModel, transform);
+        }
+
+        m_pipIndex = MonoSingleton<LevelManager>.Instance.Level;
+
+        for (int i = 0; i < m_pips.Length; i++)
+        {
+            bool isFilled = i < m_pipIndex;
+            bool isFinal = i == m_pips.Length - 1;
+            m_pips[i].GetComponent <UIAnimator>().PlayAnimation(isFilled ? (isFinal ? ANIM_BOSSFILL : ANIM_FILL) : (isFinal ? ANIM_BOSSEMPTY : ANIM_EMPY), null);
+        }
+
+        GameplayEvents.PipNotification += GameplayEvents_LevelComplete;
+        GameplayEvents.ResetLevelEvent += GameplayEvents_LevelFailedEvent;
+    }
+
+    private void OnDestroy()
+    {
+        GameplayEvents.PipNotification -= GameplayEvents_LevelComplete;
+        GameplayEvents.ResetLevelEvent -= GameplayEvents_LevelFailedEvent;
+    }
+
+    private void GameplayEvents_LevelComplete()
+    {
+        m_pips[m_pipIndex].GetComponent<UIAnimator>().PlayAnimation(m_pipIndex == m_pips.Length - 1 ? ANIM_BOSSFILL : ANIM_FILL, null);
+        if (m_pipIndex != m_pips.Length - 1)
+        {
+            Umbrella.Instance.Audio.PlayOneShotSFX(Umbrella.Instance.Audio.AudioSoundList.Draw);
+        }
+        m_pipIndex++;
+    }
+
+    private void GameplayEvents_LevelFailedEvent()
+    {
+        bool shouldReset = Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.onLoseResetWorld;
+        if (shouldReset)
+        {
+            m_pipIndex = MonoSingleton<LevelManager>.Instance.Level;
+            for (int i = 0; i < m_pips.Length; i++)
+            {
+                bool isFilled = i < m_pipIndex;
+                bool isFinal = i == m_pips.Length - 1;
+                m_pips[i].GetComponent<UIAnimator>().PlayAnimation(isFilled ? (isFinal ? ANIM_BOSSFILL : ANIM_FILL) : (isFinal ? ANIM_BOSSEMPTY : ANIM_EMPY), null);
+            }
+        }
+    }
+}

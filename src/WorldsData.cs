@@ -1,0 +1,97 @@
+using GameRequests;
+using DradaVia;
+using KWServer.Events;
+using KWServer.Requests;
+using KWServer.Server;
+using System.Collections;
+using System.Collections.Generic;
+
+public class WorldsData : LevelServer.IDelegate
+{
+    public struct World
+    {
+        public List<string> Scenes;
+        public List<string> ObjectIDs;
+    }
+
+    LevelServer m_levelServer;
+
+    readonly int m_repeatLast = 30;
+
+    private List<World> m_worlds = new List<World>();
+
+    public WorldsData()
+    {
+        ServerEvents.NewPlayer += HandleNewPlayer;
+
+        FetchLevels();
+    }
+
+    private void HandleNewPlayer(Player player)
+    {
+        FetchLevels();
+    }
+
+    private void FetchLevels()
+    {
+        m_levelServer = new LevelServer(this);
+        m_levelServer.GetLevels();
+    }
+
+    public World GetWorld(int level)
+    {
+        int newLevel = level;
+        int repeatXLevels = Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.repeatLastXLevels;
+        while (newLevel >= m_worlds.Count)
+        {
+            newLevel -= repeatXLevels;
+        }
+        if (newLevel < 0)
+        {
+            newLevel = 0;
+        }
+        return m_worlds[newLevel];
+    }
+
+
+    #region LevelServer.IDelegate
+    public void GetLevelsSuccess(ResponseObjectHandler objHandler)
+    {
+        if(m_worlds != null)
+        {
+            m_worlds.Clear();
+        }
+
+        int levelCount = objHandler.GetNumHits();
+
+        LevelOrder tmpOrder = objHandler.GetHelperObject<LevelOrder>();
+        World tmpWorld = new World
+        {
+            Scenes = new List<string>(),
+            ObjectIDs = new List<string>()
+        };
+        for (int i = 0; i < levelCount; ++i)
+        {
+            string levelId = tmpOrder.orderedLevelIDs[i];
+            Level level = objHandler.GetHit<Level>(levelId);
+            tmpWorld.Scenes.Add(level.clientId);
+            tmpWorld.ObjectIDs.Add(level.objectID);
+
+            if (level.levelType == "boss")
+            {
+                m_worlds.Add(tmpWorld);
+                tmpWorld = new World
+                {
+                    Scenes = new List<string>(),
+                    ObjectIDs = new List<string>()
+                };
+            }
+        }
+    }
+
+    public void GetLevelsFail(Hashtable error)
+    {
+        
+    }
+    #endregion
+}
