@@ -2,9 +2,6 @@ using UnityEngine;
 
 using DradaVia;
 using DradaVia.Utils;
-using DradaVia.Tweening;
-using DradaVia.Manager;
-using DradaVia.Tracking;
 
 
 public class AndroidAdIcon : DradaVia.Utils.BaseBehaviour

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using DradaVia;
 using DradaVia.Audio;
 using DradaVia.Utils;
-using DradaVia.Tracking;
 
 public class CountDownValue : MonoBehaviour
 {

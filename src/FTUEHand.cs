@@ -7,6 +7,7 @@ public class FTUEHand : MonoBehaviour
 	void Awake() {
 		TouchArea.Input += TouchArea_Input;
 		GameplayEvents.ShowFTUEHand += ShowFTUEHand;
+		GameplayEvents.LevelTransitionFinished += LevelTransitionFinished;
 
 		// hide this hand until it is shown
 		gameObject.SetActive(false);

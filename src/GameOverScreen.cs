@@ -3,9 +3,6 @@ using UnityEngine;
 using DradaVia;
 using DradaVia.Audio;
 using DradaVia.Utils;
-using DradaVia.Tween;
-using DradaVia.Milestones;
-using DradaVia.Tracking;
 using DradaVia.UI;
 
 using MelneZo.GameSettings;
@@ -17,8 +14,6 @@ using KWAnalytics;
 using KWAnalytics.Analytics;
 
 using UI;
-using UI.Buttons;
-using UI.Components;
 
 
 
@@ -129,7 +124,7 @@ public class GameOverScreen : UI.Screen
 
 	public void OnOneLastChancePressed()
 	{
-		bool isConnected = Application.internetReachability != NetworkReachability.NotReachable;
+		bool isConnected = UnityEngine.Application.internetReachability != NetworkReachability.NotReachable;
 		bool isRewardAdReady = Umbrella.Instance.Ads.CanShowRewardAd("reward_one_last_chance");
 		
 		if (!isConnected)

@@ -262,7 +262,7 @@ public class GameScreen : DradaVia.UI.Screen
     private IEnumerator DelaySuccess(System.Action callBack)
     {
         var gameSettings = Umbrella.Instance.GameSettings.GetGameSettings();
-        var delay = (int) (gameSettings.gameplaySettings.endOfStageDelay / 1000);
+        var delay = gameSettings.gameplaySettings.endOfStageDelay / 1000f;
         yield return new WaitForSecondsRealtime(delay);
 
         callBack();
@@ -351,7 +351,7 @@ public class GameScreen : DradaVia.UI.Screen
 
     public void SkipButtonPressed()
     {
-        bool isOnline = Application.internetReachability != NetworkReachability.NotReachable;
+        bool isOnline = UnityEngine.Application.internetReachability != NetworkReachability.NotReachable;
         bool canShowRewarded = Umbrella.Instance.Ads.CanShowRewardAd("reward_skip");
 
         if (!isOnline)

@@ -104,7 +104,7 @@ public class Gunman : MonoBehaviour, IDamageable
 
         m_inputController = GetComponent<InputController>();
 
-        if (Application.isPlaying)
+        if (UnityEngine.Application.isPlaying)
         {
             s_forceGameOver = false;
             s_bossKilled = false;
@@ -437,10 +437,10 @@ public class Gunman : MonoBehaviour, IDamageable
         {
             if (s_bossKilled && !s_gameOver)
             {
-                s_levelCompleteNotified = true;
+                // The enemies left die on the next Update, and the branch below then completes the level.
+                s_bossKilled = false;
                 GameplayEvents.SendBossKilledEvent();
                 LevelManager.Instance.HandleBossKilled();
-                LevelManager.Instance.CompleteLevel();
                 ForceKillRemainingEnemies();
             }
             else if (s_aliveEnemies.Count == 0 && !s_gameOver)
@@ -626,8 +626,6 @@ public class Gunman : MonoBehaviour, IDamageable
                 _gunman.ReceiveRandomBullet();
             }
         }
-
-        ResetGunmanConfig();
     }
 
     public void ReceiveRandomBullet()

@@ -149,7 +149,7 @@ public class InputController : MonoBehaviour
             if (Time.frameCount - m_initFrameCount > nFrames)
             {
                 int idx = m_angleIndex - nFrames;
-                if (idx < 0) { idx = nFrames - 1; }
+                if (idx < 0) { idx += nFrames; }
                 var qt = m_prevAngles[idx];
                 transform.rotation = qt;
             }

@@ -8,7 +8,6 @@
 using System.Collections;
 using DradaVia;
 using DradaVia.UI;
-using PrilaLia.FTUE;
 using MelneZo;
 using MelneZo.GameSettings;
 using UnityEngine;

@@ -1,7 +1,6 @@
 /*
  * Declares an empty level-select screen that adds nothing to the Screen base.
  */
-using DradaVia.UI.Buttons;
 using DradaVia.Utils;
 using PrilaLia;
 using UI;

@@ -94,7 +94,7 @@ public class NoAdsButton : DradaVia.Utils.BaseBehaviour
 
     private void ConfigButton()
     {
-        bool purchanedNoAds = true;
+        bool purchanedNoAds = DradaVia.Umbrella.Instance.Market.HasPurchasedNoAds();
 
         gameObject.SetActive(!purchanedNoAds);
     }

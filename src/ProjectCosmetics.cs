@@ -363,14 +363,18 @@ public class ProjectCosmetics : MonoSingleton<ProjectCosmetics>
 
     private void UnlockVIPItem()
     {
-        // The Contains guard stops repeated market events from re-unlocking or inserting the VIP
-        // asset twice; the unlock also equips it.
-        if (m_allCosmetics.Contains(m_vipUnlock) == false)
+        // The ownership guard stops repeated market events from re-unlocking the VIP asset, and the
+        // Contains guard from inserting it twice, since the Awake sort may have inserted it already;
+        // the unlock also equips it.
+        if (m_cosmeticManager.HasUnlockedItem(GetVIPCosmetic()) == false)
         {
             string vipClientID = GetVIPCosmetic();
 
             m_cosmeticManager.UnlockItemWithClientID(vipClientID);
-            AddVIPToInGameList();
+            if (m_allCosmetics.Contains(m_vipUnlock) == false)
+            {
+                AddVIPToInGameList();
+            }
             GameplayEvents.SendVIPItemEquipped();
         }
         

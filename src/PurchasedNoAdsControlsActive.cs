@@ -29,7 +29,7 @@ public class PurchasedNoAdsControlsActive : MonoBehaviour
 
     private void CheckVisibility()
     {
-        bool isActive = false;
+        bool isActive = DradaVia.Umbrella.Instance.Market.HasPurchasedNoAds() != m_noAdsWillTurnOff;
 
         gameObject.SetActive(isActive);
     }

@@ -44,7 +44,7 @@ public class Recolour : MonoBehaviour
         {
             if (m_gunman.IsEnemy)
             {
-                if (m_gunman.IsBoss)
+                if (!m_gunman.IsBoss)
                 {
                     m_gunman.Body.material = ProjectPaletteManager.Instance.GetEnemyColour(GameProgressManager.Level);
                     var material = ProjectPaletteManager.Instance.GetEnemyColour(GameProgressManager.Level);

@@ -7,7 +7,7 @@
  */
 using System.Collections;
 using DradaVia;
-using DradaVia.UI.PopUp;
+using DradaVia.UI;
 using DradaVia.Utils;
 using PrilaLia;
 using RaldaTix;

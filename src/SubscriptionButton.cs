@@ -46,7 +46,7 @@ public class SubscriptionButton : BaseBehaviour
             }
             else
             {
-                m_vipButton.SetActive(false);
+                m_vipButton.SetActive(true);
             }
         }
     }

@@ -62,9 +62,9 @@ public class WorldsData : LevelServer.IDelegate
             m_worlds.Clear();
         }
 
-        int levelCount = objHandler.GetNumHits();
-
         LevelOrder tmpOrder = objHandler.GetHelperObject<LevelOrder>();
+        int levelCount = tmpOrder.orderedLevelIDs.Length;
+
         World tmpWorld = new World
         {
             Scenes = new List<string>(),
@@ -86,6 +86,11 @@ public class WorldsData : LevelServer.IDelegate
                     ObjectIDs = new List<string>()
                 };
             }
+        }
+
+        if (tmpWorld.Scenes.Count > 0)
+        {
+            m_worlds.Add(tmpWorld);
         }
     }
 

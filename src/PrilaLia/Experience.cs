@@ -117,7 +117,8 @@ namespace PrilaLia
         {
             bool levelledUp = false;
 
-            if ( m_level < m_maxLevel )
+            // The last entry is the top level, so no XP is given and no level-up reported there.
+            if ( m_level < m_maxLevel - 1 )
             {
                 m_currentXP += xp;
 
@@ -134,8 +135,7 @@ namespace PrilaLia
 
                     m_level++;
 
-                    // At the last entry the level is held at the final index, so a further
-                    // level-up keeps the same level and target.
+                    // Keeps the level within levelData.
                     if ( m_level >= m_xpData.levelData.Length )
                     {
                         m_level = m_xpData.levelData.Length - 1;

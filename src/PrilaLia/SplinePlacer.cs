@@ -68,7 +68,7 @@ namespace PrilaLia {
                                     break;
                             }
 
-                            obj.transform.LookAt(transform.localPosition + m_spline.GetVelocity(time), directionVector);    
+                            obj.transform.LookAt(pos + m_spline.GetVelocity(time), directionVector);    
                         }
                         time += timeDelta;
                     }

@@ -16,6 +16,8 @@ namespace DradaVia.SaveData
         /// any form with a suffix.
         /// </summary>
         public const string VIDEO_REWARD_KEY = "VIDEO_REWARD_KEY_";
+        // Followed by a product code: the product is owned.
+        public const string PURCHASED_PRODUCT = "purchased_product_";
 
         public BucketProducts()
             : base()
@@ -32,6 +34,7 @@ namespace DradaVia.SaveData
             base.AddKeys(keyBucketDict);
             keyBucketDict.Add(UPGRADE_RESTORE_REQUIRED, this);
             keyBucketDict.Add(VIDEO_REWARD_KEY, this);
+            keyBucketDict.Add(PURCHASED_PRODUCT, this);
         }
     }
 }

@@ -80,6 +80,7 @@ namespace FensaTec.Ads
         private bool m_bannerLoaded;
 
         private IEnumerator m_skippedWaitCoroutine;
+        private IEnumerator m_waitLoadBannerCoroutine;
 
         private AdsCheckCanShow m_adsCheckCanShow;
 
@@ -94,10 +95,13 @@ namespace FensaTec.Ads
 
         public void SetCrossPromotionDisplay(CrossPromotionDisplay crossPromotionDisplay)
         {
+            m_crossPromotionCheckCanShow = crossPromotionDisplay;
         }
 
         public void SetGDPRManager(GDPRManager gdprManager)
         {
+            m_gdprManager = gdprManager;
+            m_adsCheckCanShow.SetGDPRManager(gdprManager);
         }
 
         public void Initialise()
@@ -290,6 +294,7 @@ namespace FensaTec.Ads
 
         public void LoadInterstitial()
         {
+            m_interstitialAdsProvider.LoadInterstitial();
         }
 
 
@@ -528,8 +533,12 @@ namespace FensaTec.Ads
         private void FailedLoadBanner()
         {
             m_bannerLoadingOrShowing = false;
-            MonoSingleton<CoroutineHelper>.Instance.StopCoroutine(WaitLoadBanner());
-            MonoSingleton<CoroutineHelper>.Instance.StartCoroutine(WaitLoadBanner());
+            if (m_waitLoadBannerCoroutine != null)
+            {
+                MonoSingleton<CoroutineHelper>.Instance.StopCoroutine(m_waitLoadBannerCoroutine);
+            }
+            m_waitLoadBannerCoroutine = WaitLoadBanner();
+            MonoSingleton<CoroutineHelper>.Instance.StartCoroutine(m_waitLoadBannerCoroutine);
         }
 
         private IEnumerator WaitLoadInterstitial()

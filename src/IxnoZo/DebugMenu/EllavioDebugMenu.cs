@@ -75,7 +75,10 @@ namespace IxnoZo.DebugMenu
 
         protected virtual void Start()
         {
-            Destroy(gameObject);
+            if (!Debug.isDebugBuild)
+            {
+                Destroy(gameObject);
+            }
         }
 
         protected virtual void OnDestroy()

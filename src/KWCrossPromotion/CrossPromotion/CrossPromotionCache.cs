@@ -185,7 +185,7 @@ namespace KWCrossPromotion.CrossPromotion
 		private string ComposeVideoPath( string url, string format)
 		{
 			string key = Encryption.CalculateMD5Hash(url);
-			return Application.persistentDataPath+VIDEO_PATH+key+"."+format;
+			return UnityEngine.Application.persistentDataPath+VIDEO_PATH+key+"."+format;
 		}
 		
 		private void RemoveUrlFromCachedList( string url)
@@ -217,7 +217,7 @@ namespace KWCrossPromotion.CrossPromotion
 		
 		private void LoadListFromDisk()
 		{
-			string path = Application.persistentDataPath+LIST_PATH;
+			string path = UnityEngine.Application.persistentDataPath+LIST_PATH;
 			
 			if(File.Exists(path))
 			{
@@ -240,7 +240,7 @@ namespace KWCrossPromotion.CrossPromotion
 			CPCacheList list = new CPCacheList();
 			list.items = m_knowUrls;
 			
-			File.WriteAllText(Application.persistentDataPath+LIST_PATH, JsonUtility.ToJson(list));
+			File.WriteAllText(UnityEngine.Application.persistentDataPath+LIST_PATH, JsonUtility.ToJson(list));
 		}
 		
 		#endregion

@@ -114,7 +114,7 @@ namespace KWCrossPromotion.CrossPromotion
 		
 		public bool CanShowCrossPromotionInterstitial()
 		{
-    		bool canShow = (Application.internetReachability != NetworkReachability.NotReachable);
+    		bool canShow = (UnityEngine.Application.internetReachability != NetworkReachability.NotReachable);
 			bool retValue = false;
 
 			if(canShow)
@@ -161,7 +161,7 @@ namespace KWCrossPromotion.CrossPromotion
 			if ( m_delegate != null && m_delegate.GetPrefabCrossPromotionInterstitial() != null )
 			{
 				var gameSettings = DradaVia.Umbrella.Instance.GameSettings.GetGameSettings();
-				bool hasInternet = (Application.internetReachability != NetworkReachability.NotReachable);
+				bool hasInternet = (UnityEngine.Application.internetReachability != NetworkReachability.NotReachable);
 				bool hasNoAds = false;
 				hasNoAds = DradaVia.Umbrella.Instance.Market.HasPurchasedNoAds();
 				bool noAdsDation = gameSettings.crossPromotionSettings.noAdsGivesBootAds;
@@ -201,7 +201,7 @@ namespace KWCrossPromotion.CrossPromotion
 
         public bool CanShowCrossPromotionBanner()
 		{
-			bool hasInternet = (Application.internetReachability != NetworkReachability.NotReachable);
+			bool hasInternet = (UnityEngine.Application.internetReachability != NetworkReachability.NotReachable);
 
 			bool hasNoAds = false;
 			hasNoAds = DradaVia.Umbrella.Instance.Market.HasPurchasedNoAds();

@@ -199,6 +199,7 @@ namespace KWCrossPromotion.CrossPromotion
 				DradaVia.Umbrella.Instance.Core.SetString("CrossPromotionLocHash", hash, m_name);
 				
 				DradaVia.Umbrella.Instance.Core.SetInt("CrossPromotionLocIndex", 0, m_name);
+				m_index = 0;
 			}
 		}
 		

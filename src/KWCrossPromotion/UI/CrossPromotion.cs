@@ -3,9 +3,8 @@ using KWAnalytics.Analytics;
 using DradaVia;
 using DradaVia.UI;
 using DradaVia.Utils;
-using DradaVia.Utils.WebImage;
+using static DradaVia.Utils.WebImage;
 using KWCrossPromotion.CrossPromotion;
-using KWRemoteConstants.RemoteConstants;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -74,7 +73,7 @@ namespace KWCrossPromotion.UI
             m_visualDependencies = visualDependencies;
 
             m_adLocation = crossPromotionLocation;
-            Application.runInBackground = true;
+            UnityEngine.Application.runInBackground = true;
         }
 
         public string GetCurrentAdAnalyticName()
@@ -95,7 +94,7 @@ namespace KWCrossPromotion.UI
         /// <param name="continuedPlay">If set to <c>true</c> continued play.</param>
         public void PlayAd(Action videoPlayedCallback = null, Action videoErrorCallback = null, bool continuedPlay = true)
         {
-            bool deviceCanSeeContent = Application.internetReachability != NetworkReachability.NotReachable;
+            bool deviceCanSeeContent = UnityEngine.Application.internetReachability != NetworkReachability.NotReachable;
 
             if (HasVideosToShow() && deviceCanSeeContent)
             {
@@ -477,7 +476,7 @@ namespace KWCrossPromotion.UI
             var audio = Umbrella.Instance.Audio;
             audio.PlaySFX(audio.AudioSoundList.ButtonNegative);
             string actionUrl = m_adLocation.GetActionUrl();
-            Application.OpenURL(actionUrl);
+            UnityEngine.Application.OpenURL(actionUrl);
         }
     }
 }

@@ -49,7 +49,7 @@ namespace KWGDPR.GDPR
             GameSettingsEvents.GameSettingsUpdated += HandleGameSettingsUpdated;
             CheckEUCountry();
 
-            Application.RequestAdvertisingIdentifierAsync(GotAdvertisingIdentifier);
+            UnityEngine.Application.RequestAdvertisingIdentifierAsync(GotAdvertisingIdentifier);
 
             if (m_delegate != null)
             {
@@ -271,7 +271,7 @@ namespace KWGDPR.GDPR
         {
             if (pause == false)
             {
-                Application.RequestAdvertisingIdentifierAsync(GotAdvertisingIdentifier);
+                UnityEngine.Application.RequestAdvertisingIdentifierAsync(GotAdvertisingIdentifier);
 
                 CheckGPDR();
             }

@@ -79,6 +79,24 @@ namespace KWRating.UI
 
         public void OnStarPressed(int number)
         {
+            m_rating = number;
+            for (int i = 0; i < m_stars.Length; i++)
+            {
+                if (i < number)
+                {
+                    StartCoroutine(ShowStarCoroutine(i, i * STAR_DELAY));
+                }
+                else
+                {
+                    m_stars[i].Play(ANIM_EMPTY);
+                }
+            }
+
+            if (m_showButtonsCoroutine != null)
+            {
+                StopCoroutine(m_showButtonsCoroutine);
+            }
+            m_showButtonsCoroutine = StartCoroutine(ShowButtonsCoroutine());
         }
 
         /// <summary>

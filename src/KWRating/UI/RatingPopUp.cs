@@ -23,7 +23,8 @@ namespace KWRating.UI
 
         private void GoToRateUsPage()
         {
-            
+            var links = Umbrella.Instance.GameSettings.GetGameSettings().links;
+            Application.OpenURL(Application.platform == RuntimePlatform.Android ? links.appstoreAndroidURL : links.appstoreIOSURL);
         }
     }
 }

@@ -291,10 +291,10 @@ namespace RaldaTix.Market
 		{
 			if (product != null)
 			{
-				m_finishedCallback = finishedCallback;
-
 				if (m_purchaseInProgress == null)
 				{
+					m_finishedCallback = finishedCallback;
+
 					if (product.requiresStoreReceipt == true)
 					{
 						BuyIAPProductInternal(product);

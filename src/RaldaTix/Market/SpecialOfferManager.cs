@@ -122,7 +122,7 @@ namespace RaldaTix.Market
 
 		private ProductSpecialOffer FindValidSpecialOfferAtLocation(string location)
 		{
-			bool isInternetAvailable = Application.internetReachability == NetworkReachability.NotReachable ? false : true;
+			bool isInternetAvailable = UnityEngine.Application.internetReachability == NetworkReachability.NotReachable ? false : true;
 			
 			if (isInternetAvailable)
 			{

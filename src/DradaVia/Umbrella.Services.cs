@@ -1,0 +1,93 @@
+/*
+ * The services part of the Umbrella: the rating and cross promotion accesses, and the boot of cross
+ * promotion, GDPR consent, rating and the network settings from the components found under the
+ * Umbrella. The boot interstitial is tried once, at the end of this boot.
+ */
+using System;
+using DradaVia.Network;
+using DradaVia.UI;
+using FensaTec.Ads;
+using KWCrossPromotion.CrossPromotion;
+using KWCrossPromotion.Interface;
+using KWGDPR.GDPR;
+using KWGDPR.Interface;
+using KWRating.Interface;
+using KWRating.Rating;
+using UnityEngine;
+
+namespace DradaVia
+{
+    public partial class Umbrella
+    {
+        public class RatingAccess
+        {
+            private RatingsManager m_ratingsManager;
+
+            public RatingAccess(RatingsManager ratingsManager)
+            {
+                m_ratingsManager = ratingsManager;
+            }
+
+            public void TryShowRatingPopUp()
+            {
+                m_ratingsManager.TryShowRatingsPopUp();
+            }
+        }
+
+        public class CrossPromotionAccess
+        {
+            private CrossPromotionDisplay m_crossPromotionDisplay;
+
+            public CrossPromotionAccess(CrossPromotionDisplay crossPromotionDisplay)
+            {
+                m_crossPromotionDisplay = crossPromotionDisplay;
+            }
+
+            public bool TryShowCrossPromotionAmbient(Transform containerTransform)
+            {
+                return m_crossPromotionDisplay.TryShowCrossPromotionAmbient(containerTransform);
+            }
+
+            /// <summary>
+            /// Shows the cross promotion interstitial when its location can show one and its
+            /// cooldown since the last one shown has passed.
+            /// </summary>
+            public bool TryShowCrossPromotionInterstitial(string location, Action onFinish = null)
+            {
+                if (m_crossPromotionDisplay.CanShowCrossPromotionInterstitial() && !m_crossPromotionDisplay.IsCrossPromotionCoolingDown())
+                {
+                    m_crossPromotionDisplay.ShowCrossPromotionInterstitial(onFinish, location);
+                    return true;
+                }
+                return false;
+            }
+        }
+
+        public NetworkSettingsManager NetworkSettings { get; private set; }
+
+        private partial void BootServices()
+        {
+            CrossPromotionManager crossPromotionManager = new CrossPromotionManager();
+            crossPromotionManager.Initialise();
+            CrossPromotionDisplay crossPromotionDisplay = new CrossPromotionDisplay();
+            crossPromotionDisplay.Initialise(GetComponentInChildren<CrossPromotionInterface>(), crossPromotionManager);
+            CrossPromotion = new CrossPromotionAccess(crossPromotionDisplay);
+
+            AdsManager adsManager = GetComponentInChildren<AdsManager>();
+            GDPRManager gdprManager = new GDPRManager();
+            gdprManager.SetAdsManager(adsManager);
+            adsManager.SetCrossPromotionDisplay(crossPromotionDisplay);
+            adsManager.SetGDPRManager(gdprManager);
+            gdprManager.Initialise(GetComponentInChildren<GDPRInterface>());
+
+            RatingsManager ratingsManager = new RatingsManager();
+            ratingsManager.Initialise(GetComponentInChildren<RatingInterface>());
+            Rating = new RatingAccess(ratingsManager);
+
+            NetworkSettings = new NetworkSettingsManager();
+            NetworkSettings.Initialise(GetComponentInChildren<CoreUI.IDelegate>());
+
+            crossPromotionDisplay.TryShowBootPromotionInterstitial();
+        }
+    }
+}

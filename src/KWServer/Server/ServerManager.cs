@@ -1,0 +1,279 @@
+/*
+ * The request queue behind Umbrella.Server. Requests go to the server (the ServerInterface URL)
+ * one at a time, over HTTP, from a coroutine; each ends in its success callback with the answer or
+ * in its error callback with {"code": HTTP status (0 when no answer came), "message"}. Answers of
+ * cacheToDisk requests are kept in a cache file under the persistent data path: a later
+ * AddRequest of the same request hands the cached objects to its cache callback at once, before
+ * it returns, and an answer younger than the request's cache time answers it without a call to
+ * the server. The player is made by the server on the first boot and kept in PlayerPrefs.
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using DradaVia.Utils;
+using KWServer.Events;
+using KWServer.Requests;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+namespace KWServer.Server
+{
+    public class ServerManager
+    {
+        private class QueuedRequest
+        {
+            public Request request;
+            public string group;
+            public Action<Hashtable> errorCallback;
+            public Action<ResponseObjectHandler> successCallback;
+            public float timeout;
+            public string cacheKey;
+            public JObject freshCache;
+            public QueueStatus status;
+        }
+
+        private const string PLAYER_ID_KEY = "server_player_id";
+        private const string PLAYER_HEADER = "X-Player-ID";
+        private const string CACHE_FILE = "server_cache.json";
+        private const float DEFAULT_TIMEOUT = 10f;
+
+        private static readonly HttpClient s_httpClient = new HttpClient();
+
+        private readonly string m_serverURL;
+        private readonly bool m_liveEnvironment;
+        private readonly List<QueuedRequest> m_queue = new List<QueuedRequest>();
+        private readonly JObject m_cache;
+        private string m_playerID;
+        private bool m_queueRunning = false;
+
+        public ServerManager(string serverURL, bool liveEnvironment)
+        {
+            m_serverURL = serverURL;
+            m_liveEnvironment = liveEnvironment;
+            m_playerID = PlayerPrefs.GetString(PLAYER_ID_KEY, "");
+
+            string cachePath = Path.Combine(Application.persistentDataPath, CACHE_FILE);
+            m_cache = File.Exists(cachePath) ? JObject.Parse(File.ReadAllText(cachePath)) : new JObject();
+
+            ServerObjectFactory.RegisterType<Player>("player");
+            ServerObjectFactory.RegisterType<MelneZo.GameSettings.GameSettings>("game_settings");
+            ServerObjectFactory.RegisterType<Product>("product");
+            ServerObjectFactory.RegisterType<ProductCategory>("product_category");
+            ServerObjectFactory.RegisterType<ProductSpecialOffer>("product_special_offer");
+            ServerObjectFactory.RegisterType<Purchase>("purchase");
+            ServerObjectFactory.RegisterType<SubscriptionRecord>("subscription_record");
+            ServerObjectFactory.RegisterType<CrossPromotionAd>("cross_promotion_ad");
+            ServerObjectFactory.RegisterType<CrossPromotionLocationInfo>("cross_promotion_location");
+            ServerObjectFactory.RegisterType<GDPRConsentRecord>("gdpr_consent_record");
+        }
+
+        public string GetPlayerID()
+        {
+            return m_playerID;
+        }
+
+        public bool GetHasAuthPlayer()
+        {
+            return !string.IsNullOrEmpty(m_playerID);
+        }
+
+        public bool GetIsLiveEnvironment()
+        {
+            return m_liveEnvironment;
+        }
+
+        public bool HasPendingRequests()
+        {
+            return m_queue.Count > 0;
+        }
+
+        // The first boot asks the server for a player; later boots keep the one they have.
+        public void RequestPlayer()
+        {
+            if (GetHasAuthPlayer())
+            {
+                return;
+            }
+
+            Request request = new Request()
+            {
+                method = "POST",
+                endpoint = EmbededCoreConfig.AUTH_GAME_ID + "/player",
+            };
+            AddRequest(request, "ServerManager", null, PlayerReceived, null, 0, -1f);
+        }
+
+        private void PlayerReceived(ResponseObjectHandler objHandler)
+        {
+            Player player = objHandler.GetNumHits() > 0 ? objHandler.GetHitFromIndex<Player>(0) : null;
+            if (player == null)
+            {
+                return;
+            }
+
+            m_playerID = player.objectID;
+            PlayerPrefs.SetString(PLAYER_ID_KEY, m_playerID);
+            PlayerPrefs.Save();
+
+            ServerEvents.SendNewPlayerEvent(player);
+            if (!string.IsNullOrEmpty(player.countryCode))
+            {
+                ServerEvents.SendServerRecievedCountryCodeEvent();
+            }
+        }
+
+        /// <param name="cacheTime">ms for which a cached answer answers the request without the server.</param>
+        /// <param name="timeout">seconds to wait for the server; 0 or less for the default.</param>
+        public void AddRequest(Request request, string requestGroup, Action<Hashtable> errorCallback,
+            Action<ResponseObjectHandler> successCallback, Action<ResponseObjectHandler> cacheCallback,
+            int cacheTime, float timeout)
+        {
+            QueuedRequest queued = new QueuedRequest()
+            {
+                request = request,
+                group = requestGroup,
+                errorCallback = errorCallback,
+                successCallback = successCallback,
+                timeout = (timeout > 0f) ? timeout : DEFAULT_TIMEOUT,
+                cacheKey = request.method + " " + request.endpoint + " " + JsonConvert.SerializeObject(request.requestData.args),
+                status = QueueStatus.NEW_REQUEST,
+            };
+
+            JObject cached = request.cacheToDisk ? (JObject)m_cache[queued.cacheKey] : null;
+            if (cached != null)
+            {
+                if (cacheCallback != null)
+                {
+                    ResponseObjectHandler cachedHandler = new ResponseObjectHandler((JObject)cached["response"]);
+                    cachedHandler.KeepSearched(request.hitCacheSearch, request.helperCacheSearch);
+                    cacheCallback(cachedHandler);
+                }
+
+                if (TimeUtils.GetEpochTimeMills() - cached.Value<long>("time") < cacheTime)
+                {
+                    queued.freshCache = (JObject)cached["response"];
+                }
+            }
+
+            m_queue.Add(queued);
+            if (!m_queueRunning)
+            {
+                m_queueRunning = true;
+                CoroutineHelper.Instance.StartCoroutine(RunQueue());
+            }
+        }
+
+        public void WriteOutCache()
+        {
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, CACHE_FILE), m_cache.ToString(Formatting.None));
+        }
+
+        private IEnumerator RunQueue()
+        {
+            try
+            {
+                while (m_queue.Count > 0)
+                {
+                    QueuedRequest queued = m_queue[0];
+                    queued.status = QueueStatus.IN_PROGRESS;
+
+                    if (queued.freshCache != null)
+                    {
+                        m_queue.RemoveAt(0);
+                        queued.status = QueueStatus.FINISHED;
+                        if (queued.successCallback != null)
+                        {
+                            queued.successCallback(new ResponseObjectHandler(queued.freshCache));
+                        }
+                        continue;
+                    }
+
+                    CancellationTokenSource timeout = new CancellationTokenSource(TimeSpan.FromSeconds(queued.timeout));
+                    Task<(int code, string body)> sending = Send(queued.request, m_playerID, timeout.Token);
+                    while (!sending.IsCompleted)
+                    {
+                        yield return null;
+                    }
+
+                    m_queue.RemoveAt(0);
+                    if (sending.IsCompletedSuccessfully && sending.Result.code >= 200 && sending.Result.code < 300)
+                    {
+                        JObject response = JObject.Parse(sending.Result.body);
+                        if (queued.request.cacheToDisk)
+                        {
+                            m_cache[queued.cacheKey] = new JObject
+                            {
+                                { "time", TimeUtils.GetEpochTimeMills() },
+                                { "response", response },
+                            };
+                            WriteOutCache();
+                        }
+
+                        queued.status = QueueStatus.FINISHED;
+                        if (queued.successCallback != null)
+                        {
+                            queued.successCallback(new ResponseObjectHandler(response));
+                        }
+                        continue;
+                    }
+
+                    Hashtable error = new Hashtable();
+                    if (sending.IsCanceled)
+                    {
+                        queued.status = QueueStatus.TIMEOUT;
+                        error["code"] = 0;
+                        error["message"] = "timed out after " + queued.timeout + " s";
+                    }
+                    else if (sending.IsFaulted)
+                    {
+                        queued.status = QueueStatus.ERROR;
+                        error["code"] = 0;
+                        error["message"] = sending.Exception.GetBaseException().Message;
+                    }
+                    else
+                    {
+                        queued.status = QueueStatus.ERROR;
+                        error["code"] = sending.Result.code;
+                        error["message"] = sending.Result.body;
+                    }
+
+                    Debug.LogWarning("Server: " + queued.request.method + " " + queued.request.endpoint + " (" + queued.group + ") "
+                        + queued.status + ": " + error["code"] + " " + error["message"]);
+                    if (queued.errorCallback != null)
+                    {
+                        queued.errorCallback(error);
+                    }
+                }
+            }
+            finally
+            {
+                m_queueRunning = false;
+            }
+        }
+
+        private async Task<(int code, string body)> Send(Request request, string playerID, CancellationToken token)
+        {
+            HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(request.method), m_serverURL.TrimEnd('/') + "/" + request.endpoint);
+            if (request.method != "GET")
+            {
+                message.Content = new StringContent(JsonConvert.SerializeObject(request.requestData.args), Encoding.UTF8, "application/json");
+            }
+            if (!string.IsNullOrEmpty(playerID))
+            {
+                message.Headers.Add(PLAYER_HEADER, playerID);
+            }
+
+            using (HttpResponseMessage response = await s_httpClient.SendAsync(message, token))
+            {
+                return ((int)response.StatusCode, await response.Content.ReadAsStringAsync(token));
+            }
+        }
+    }
+}
