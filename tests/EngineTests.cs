@@ -73,7 +73,7 @@ public class EngineTests
         Probe.s_log.Clear();
         probe.gameObject.SetActive(false);
         probe.gameObject.SetActive(true);
-        Object.Destroy(probe.gameObject);
+        UnityEngine.Object.Destroy(probe.gameObject);
         Assert.True(probe != null);
         Host.Frame();
         Assert.Equal(new[] { "A.OnDisable", "A.OnEnable", "A.Update", "A.LateUpdate", "A.OnDisable", "A.OnDestroy" }, Probe.s_log);
@@ -117,7 +117,7 @@ public class EngineTests
 
         GameObject parent = new GameObject("Parent");
         parent.transform.position = new Vector3(10f, 0f, 0f);
-        Holder clone = Object.Instantiate(holder, parent.transform);
+        Holder clone = UnityEngine.Object.Instantiate(holder, parent.transform);
 
         Assert.Equal(1, Holder.s_awakes);
         Assert.Equal("Prefab(Clone)", clone.name);

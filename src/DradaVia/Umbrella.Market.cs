@@ -120,7 +120,7 @@ namespace DradaVia
             Ads = new AdsAccess(m_adsManager);
             m_adsManager.Initialise();
 
-            m_marketManager.Initialise(GetComponentInChildren<MarketInterface>(), ANALYTICS_HANDLER_TODO);
+            m_marketManager.Initialise(GetComponentInChildren<MarketInterface>(), m_analyticsHandler);
             m_adsManager.EnableBannerAds(true);
         }
     }

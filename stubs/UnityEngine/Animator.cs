@@ -24,7 +24,6 @@ namespace UnityEngine
 
         public float normalizedTime { get { return m_length > 0f ? m_time / m_length : 1f; } }
         public float length { get { return m_length; } }
-        public int shortNameHash { get { return Animator.StringToHash(m_name ?? ""); } }
         public bool IsName(string name) { return name == m_name; }
     }
 
@@ -57,17 +56,6 @@ namespace UnityEngine
 
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
         public AnimatorUpdateMode updateMode { get { return m_UpdateMode; } set { m_UpdateMode = value; } }
-
-        public static int StringToHash(string name)
-        {
-            // Stable across runs (unlike string.GetHashCode).
-            int hash = 0;
-            foreach (char c in name)
-            {
-                hash = hash * 31 + c;
-            }
-            return hash;
-        }
 
         public void Play(string stateName)
         {

@@ -73,9 +73,7 @@ namespace UnityEngine
         public static bool isDebugBuild { get { return true; } }
 
         public static void Log(object message) { Console.Out.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Out.WriteLine("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.Out.WriteLine("Exception: " + exception); }
@@ -99,7 +97,7 @@ namespace UnityEngine
                         foreach (KeyValuePair<string, JToken> pair in JObject.Parse(File.ReadAllText(path)))
                         {
                             JToken v = pair.Value;
-                            s_values[pair.Key] = v.Type == JTokenType.Integer ? v.Value<int>() : v.Type == JTokenType.Float ? v.Value<float>() : (object)v.Value<string>();
+                            s_values[pair.Key] = v.Type == JTokenType.Integer ? v.Value<int>() : (object)v.Value<string>();
                         }
                     }
                 }
@@ -114,17 +112,11 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
             return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         }
 
         public static string GetString(string key, string defaultValue = "")
@@ -134,7 +126,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         public static void Save()
         {
@@ -174,13 +165,8 @@ namespace UnityEngine
             return Load(path, typeof(T)) as T;
         }
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         // What the host registered under the path; else a file shipped under the game's Resources folder.
-        public static Object Load(string path, Type systemTypeInstance)
+        static Object Load(string path, Type systemTypeInstance)
         {
             if (!s_assets.TryGetValue(path, out Object asset))
             {

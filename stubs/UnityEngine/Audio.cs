@@ -2,6 +2,8 @@
  * Stands in for the Unity engine: audio clips and sources. Nothing is heard; a source plays its
  * clip for the clip's length (in real time, as audio ignores Time.timeScale) and then stops.
  */
+using System;
+
 namespace UnityEngine
 {
     public class AudioClip : Object
@@ -60,7 +62,7 @@ namespace UnityEngine
         {
             if (clip != null)
             {
-                m_oneShotLeft = Mathf.Max(m_oneShotLeft, clip.length / Mathf.Abs(m_Pitch));
+                m_oneShotLeft = Math.Max(m_oneShotLeft, clip.length / Math.Abs(m_Pitch));
             }
         }
 
@@ -70,10 +72,10 @@ namespace UnityEngine
             {
                 return;
             }
-            m_oneShotLeft = Mathf.Max(0f, m_oneShotLeft - unscaledDeltaTime);
+            m_oneShotLeft = Math.Max(0f, m_oneShotLeft - unscaledDeltaTime);
             if (m_playing)
             {
-                m_time += unscaledDeltaTime * Mathf.Abs(m_Pitch);
+                m_time += unscaledDeltaTime * Math.Abs(m_Pitch);
                 if (m_time >= m_Clip.length && !m_Loop)
                 {
                     m_playing = false;

@@ -178,6 +178,7 @@ namespace UnityEngine
             }
         }
 
+        // A deactivated object's scripts get OnDisable and lose their coroutines (even switched-off ones).
         static void SleepTree(GameObject go)
         {
             foreach (Component component in go.m_components.ToArray())
@@ -185,6 +186,7 @@ namespace UnityEngine
                 if (component is MonoBehaviour behaviour)
                 {
                     Disable(behaviour, true);
+                    behaviour.StopAllCoroutines();
                 }
             }
             foreach (Transform child in go.transform.m_children.ToArray())
@@ -419,11 +421,16 @@ namespace UnityEngine
         // Every object is destroyed (scripts get OnDisable and OnDestroy) and the engine starts over.
         internal static void Reset()
         {
-            foreach (GameObject go in s_objects.ToArray())
+            // Scripts may make objects while they are torn down (a singleton asked for in OnDestroy):
+            // those go too.
+            for (int round = 0; round < 5 && s_objects.Count > 0; round++)
             {
-                if (!go.m_destroyed && go.transform.m_parent == null)
+                foreach (GameObject go in s_objects.ToArray())
                 {
-                    DestroyNow(go);
+                    if (!go.m_destroyed && go.transform.m_parent == null)
+                    {
+                        DestroyNow(go);
+                    }
                 }
             }
             s_objects.Clear();

@@ -17,7 +17,6 @@ namespace UnityEngine.Networking
         internal long m_code;
         internal byte[] m_data = new byte[0];
         internal string m_error;
-        internal Dictionary<string, string> m_headers = new Dictionary<string, string>();
     }
 
     internal static class WebRequests
@@ -83,10 +82,6 @@ namespace UnityEngine.Networking
                     {
                         response.m_code = (long)answer.StatusCode;
                         response.m_data = await answer.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                        foreach (KeyValuePair<string, IEnumerable<string>> header in answer.Headers.Concat(answer.Content.Headers))
-                        {
-                            response.m_headers[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
-                        }
                         if (!answer.IsSuccessStatusCode)
                         {
                             response.m_error = (int)answer.StatusCode + " " + answer.ReasonPhrase;
@@ -156,7 +151,6 @@ namespace UnityEngine
         public string error { get { return Response.m_error; } }
         public byte[] bytes { get { return Response.m_data; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(Response.m_data); } }
-        public Dictionary<string, string> responseHeaders { get { return Response.m_headers; } }
 
         public Texture2D texture
         {

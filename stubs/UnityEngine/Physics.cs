@@ -57,10 +57,8 @@ namespace UnityEngine
         Vector3 m_torque;
 
         public bool isKinematic { get { return m_isKinematic; } set { m_isKinematic = value; } }
-        public float mass { get { return m_mass; } set { m_mass = value; } }
         public float maxAngularVelocity { get { return m_maxAngularVelocity; } set { m_maxAngularVelocity = value; } }
         public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; } }
-        public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; } }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {

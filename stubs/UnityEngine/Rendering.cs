@@ -66,7 +66,6 @@ namespace UnityEngine
             m_shader = shader;
         }
 
-        public Shader shader { get { return m_shader; } }
 
         public Material(Material source)
         {
@@ -74,12 +73,6 @@ namespace UnityEngine
             m_shader = source.m_shader;
             m_names.AddRange(source.m_names);
             m_colors.AddRange(source.m_colors);
-        }
-
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
         }
 
         public void SetColor(string name, Color value)
@@ -111,12 +104,6 @@ namespace UnityEngine
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
-        public Material sharedMaterial
-        {
-            get { return m_Material; }
-            set { m_Material = value; m_instanced = false; }
-        }
-
         // As in Unity, reading material gives this renderer its own copy of the shared material.
         public Material material
         {
@@ -146,21 +133,6 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        [SerializeField] int m_PositionCount;
-        [SerializeField] Vector3[] m_Positions = new Vector3[0];
-
-        public int positionCount
-        {
-            get { return m_PositionCount; }
-            set
-            {
-                m_PositionCount = value;
-                Array.Resize(ref m_Positions, value);
-            }
-        }
-
-        public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
     }
 
     public class Texture : Object
@@ -222,8 +194,6 @@ namespace UnityEngine
                 i += 2 + length;
             }
         }
-
-        public byte[] EncodeToPNG() { return m_data; }
     }
 
     public class RenderTexture : Texture
@@ -237,14 +207,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        [SerializeField] Texture2D m_texture;
-
-        public Texture2D texture { get { return m_texture; } }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { m_texture = texture };
-        }
     }
 
     public class ParticleSystem : Component
@@ -292,20 +254,11 @@ namespace UnityEngine
         public void Stop() { m_playing = false; }
     }
 
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2,
-    }
-
     public class Canvas : Behaviour
     {
         [SerializeField] int m_SortingOrder;
-        [SerializeField] RenderMode m_RenderMode;
 
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-        public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
     }
 
     // Editor drawing in the scene view: nothing to draw here.

@@ -27,14 +27,6 @@ namespace UnityEngine.SceneManagement
         }
     }
 
-    public struct Scene
-    {
-        internal SceneData m_data;
-
-        public string name { get { return m_data != null ? m_data.m_name : null; } }
-        public bool isLoaded { get { return m_data != null && SceneManager.s_loaded.Contains(m_data); } }
-    }
-
     public static class SceneManager
     {
         internal static readonly Dictionary<string, Action> s_builders = new Dictionary<string, Action>();
@@ -46,11 +38,6 @@ namespace UnityEngine.SceneManagement
         static SceneManager()
         {
             Reset();
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene { m_data = s_active };
         }
 
         public static void LoadScene(string sceneName)

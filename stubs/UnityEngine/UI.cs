@@ -26,13 +26,8 @@ namespace UnityEngine.UI
 {
     public class VertexHelper
     {
-        int m_vertexCount;
-
-        public int currentVertCount { get { return m_vertexCount; } }
-
         public void Clear()
         {
-            m_vertexCount = 0;
         }
     }
 

@@ -7,6 +7,7 @@
  * once SetGDPRManager has supplied a manager.
  */
 using System.Collections.Generic;
+using MelneZo.GameSettings;
 
 namespace FensaTec.Ads
 {

@@ -1,7 +1,8 @@
 /*
  * The request queue behind Umbrella.Server. Requests go to the server (the ServerInterface URL)
- * one at a time, over HTTP, from a coroutine; each ends in its success callback with the answer or
- * in its error callback with {"code": HTTP status (0 when no answer came), "message"}. Answers of
+ * one at a time, from a coroutine, over HTTP (WWW: a GET, or a POST of the arguments as JSON);
+ * each ends in its success callback with the answer or in its error callback with
+ * {"code": HTTP status (0 when no answer came), "message"}. Answers of
  * cacheToDisk requests are kept in a cache file under the persistent data path: a later
  * AddRequest of the same request hands the cached objects to its cache callback at once, before
  * it returns, and an answer younger than the request's cache time answers it without a call to
@@ -11,10 +12,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
 using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using DradaVia.Utils;
 using KWServer.Events;
 using KWServer.Requests;
@@ -43,8 +41,6 @@ namespace KWServer.Server
         private const string CACHE_FILE = "server_cache.json";
         private const float DEFAULT_TIMEOUT = 10f;
 
-        private static readonly HttpClient s_httpClient = new HttpClient();
-
         private readonly string m_serverURL;
         private readonly bool m_liveEnvironment;
         private readonly List<QueuedRequest> m_queue = new List<QueuedRequest>();
@@ -58,7 +54,7 @@ namespace KWServer.Server
             m_liveEnvironment = liveEnvironment;
             m_playerID = PlayerPrefs.GetString(PLAYER_ID_KEY, "");
 
-            string cachePath = Path.Combine(Application.persistentDataPath, CACHE_FILE);
+            string cachePath = Path.Combine(UnityEngine.Application.persistentDataPath, CACHE_FILE);
             m_cache = File.Exists(cachePath) ? JObject.Parse(File.ReadAllText(cachePath)) : new JObject();
 
             ServerObjectFactory.RegisterType<Player>("player");
@@ -171,8 +167,8 @@ namespace KWServer.Server
 
         public void WriteOutCache()
         {
-            Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, CACHE_FILE), m_cache.ToString(Formatting.None));
+            Directory.CreateDirectory(UnityEngine.Application.persistentDataPath);
+            File.WriteAllText(Path.Combine(UnityEngine.Application.persistentDataPath, CACHE_FILE), m_cache.ToString(Formatting.None));
         }
 
         private IEnumerator RunQueue()
@@ -195,17 +191,17 @@ namespace KWServer.Server
                         continue;
                     }
 
-                    CancellationTokenSource timeout = new CancellationTokenSource(TimeSpan.FromSeconds(queued.timeout));
-                    Task<(int code, string body)> sending = Send(queued.request, m_playerID, timeout.Token);
-                    while (!sending.IsCompleted)
+                    WWW www = Send(queued.request);
+                    float startTime = Time.realtimeSinceStartup;
+                    while (!www.isDone && Time.realtimeSinceStartup - startTime < queued.timeout)
                     {
                         yield return null;
                     }
 
                     m_queue.RemoveAt(0);
-                    if (sending.IsCompletedSuccessfully && sending.Result.code >= 200 && sending.Result.code < 300)
+                    if (www.isDone && string.IsNullOrEmpty(www.error))
                     {
-                        JObject response = JObject.Parse(sending.Result.body);
+                        JObject response = JObject.Parse(www.text);
                         if (queued.request.cacheToDisk)
                         {
                             m_cache[queued.cacheKey] = new JObject
@@ -225,23 +221,21 @@ namespace KWServer.Server
                     }
 
                     Hashtable error = new Hashtable();
-                    if (sending.IsCanceled)
+                    if (!www.isDone)
                     {
+                        www.Dispose();
                         queued.status = QueueStatus.TIMEOUT;
                         error["code"] = 0;
                         error["message"] = "timed out after " + queued.timeout + " s";
                     }
-                    else if (sending.IsFaulted)
-                    {
-                        queued.status = QueueStatus.ERROR;
-                        error["code"] = 0;
-                        error["message"] = sending.Exception.GetBaseException().Message;
-                    }
                     else
                     {
+                        // An HTTP error reads "<status> <reason>"; one without a status (no server) gives 0.
+                        int code;
+                        int.TryParse(www.error.Split(' ')[0], out code);
                         queued.status = QueueStatus.ERROR;
-                        error["code"] = sending.Result.code;
-                        error["message"] = sending.Result.body;
+                        error["code"] = code;
+                        error["message"] = (www.text.Length > 0) ? www.text : www.error;
                     }
 
                     Debug.LogWarning("Server: " + queued.request.method + " " + queued.request.endpoint + " (" + queued.group + ") "
@@ -258,22 +252,22 @@ namespace KWServer.Server
             }
         }
 
-        private async Task<(int code, string body)> Send(Request request, string playerID, CancellationToken token)
+        private WWW Send(Request request)
         {
-            HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(request.method), m_serverURL.TrimEnd('/') + "/" + request.endpoint);
-            if (request.method != "GET")
+            string url = m_serverURL.TrimEnd('/') + "/" + request.endpoint;
+            Dictionary<string, string> headers = new Dictionary<string, string>();
+            if (GetHasAuthPlayer())
             {
-                message.Content = new StringContent(JsonConvert.SerializeObject(request.requestData.args), Encoding.UTF8, "application/json");
-            }
-            if (!string.IsNullOrEmpty(playerID))
-            {
-                message.Headers.Add(PLAYER_HEADER, playerID);
+                headers[PLAYER_HEADER] = m_playerID;
             }
 
-            using (HttpResponseMessage response = await s_httpClient.SendAsync(message, token))
+            if (request.method == "GET")
             {
-                return ((int)response.StatusCode, await response.Content.ReadAsStringAsync(token));
+                return new WWW(url, null, headers);
             }
+
+            headers["Content-Type"] = "application/json";
+            return new WWW(url, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(request.requestData.args)), headers);
         }
     }
 }

@@ -352,7 +352,7 @@ namespace RaldaTix.Market
 						return item.code == purchase.productCode;
 					});
 
-					m_inventoryItemManager.RemoveProductSideEffectsFromPlayerInventory(product);
+					m_inventoryItemManager.AddProductSideEffectsToPlayerInventory(product);
 				}
 				else
 				{
@@ -369,7 +369,7 @@ namespace RaldaTix.Market
 									return item.code == subscription.productCode;
 								});
 
-								m_inventoryItemManager.RemoveProductSideEffectsFromPlayerInventory(product);
+								m_inventoryItemManager.AddProductSideEffectsToPlayerInventory(product);
 							}
 						}
 					}

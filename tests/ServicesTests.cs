@@ -1,0 +1,253 @@
+/*
+ * The services through the booted game and the server stand-in: cross promotion (the ambient ad on
+ * the start screen, the interstitial and its cooldown, the boot interstitial), the GDPR popup and
+ * the consent on the server, the rating popup after a level, the force-connection popup offline,
+ * the debug menu's pages and the assert dialog.
+ */
+using System;
+using System.IO;
+using System.Linq;
+using DradaVia;
+using DradaVia.Debugging;
+using DradaVia.UI;
+using Example;
+using GameServer;
+using IxnoZo.DebugMenu;
+using KWCrossPromotion.UI;
+using KWGDPR.UI;
+using KWRating.UI;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using Xunit;
+
+public class ServicesTests : IDisposable
+{
+    private readonly string m_url = GameServerHost.Start(0);
+    private readonly string m_save = Path.Combine(Path.GetTempPath(), "gunpuzzle-services-" + Guid.NewGuid().ToString("N"));
+    private readonly TextWriter m_console = Console.Out;
+    private readonly StringWriter m_log = new StringWriter();
+
+    public ServicesTests()
+    {
+        Console.SetOut(m_log);
+    }
+
+    public void Dispose()
+    {
+        Console.SetOut(m_console);
+        Host.Reset(Path.Combine(m_save, "done"));
+        GameServerHost.Stop();
+        Directory.Delete(m_save, true);
+    }
+
+    // Quits the running game (saving, as the OS would) and boots it again on the same save.
+    private void Restart(int world = -1)
+    {
+        Host.Quit();
+        Boot(world);
+    }
+
+    private void Boot(int world = -1)
+    {
+        if (world >= 0)
+        {
+            Host.PersistentDataPath = m_save;
+            PlayerPrefs.SetInt("CurrentLevel", world);
+            PlayerPrefs.Save();
+        }
+        GameScene.Start(m_url, m_save);
+    }
+
+    private static T Wait<T>() where T : UnityEngine.Object
+    {
+        Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, 10f);
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
+    private static GameObject Child(Component root, string name)
+    {
+        return root.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
+    }
+
+    // Runs until the ads are in the disk cache, where the next boot finds them at once.
+    private bool RunUntilAdsCached()
+    {
+        return Host.RunUntil(() => File.Exists(Path.Combine(m_save, "server_cache.json"))
+            && File.ReadAllText(Path.Combine(m_save, "server_cache.json")).Contains("crosspromotion"), 10f);
+    }
+
+    [Fact]
+    public void AmbientAdOnTheStartScreenShowsItsImageThenItsCachedVideoAndAClickOpensItsPage()
+    {
+        Boot(1);
+        Assert.True(RunUntilAdsCached());
+        Restart();
+
+        StartScreen startScreen = Wait<StartScreen>();
+        CrossPromotionAmbient ambient = startScreen.GetComponentInChildren<CrossPromotionAmbient>();
+        Assert.NotNull(ambient);
+        RawImage image = ambient.GetComponentInChildren<RawImage>(true);
+        Assert.True(Host.RunUntil(() => image.texture != null && image.gameObject.activeInHierarchy, 5f));
+
+        // After the image's 3 s the list goes on to the video ad, whose file was cached meanwhile.
+        Assert.True(Host.RunUntil(() => ambient.GetComponent<VideoPlayer>() != null && ambient.GetComponent<VideoPlayer>().isPlaying, 5f));
+        Assert.Same(ambient.GetComponent<VideoPlayer>().texture, image.texture);
+
+        Assert.True(Host.Click(ambient.gameObject));
+        Assert.Contains("OpenURL: https://store.example/other-game", m_log.ToString());
+    }
+
+    [Fact]
+    public void InterstitialShowsItsAdThenCoolsDownAlsoAfterARestart()
+    {
+        Boot();
+        bool finished = false;
+        Assert.True(Host.RunUntil(() => Umbrella.Instance.CrossPromotion.TryShowCrossPromotionInterstitial("interstitial_end_level", () => finished = true), 10f));
+        CrossPromotionInterstitialPopup popup = UnityEngine.Object.FindObjectOfType<CrossPromotionInterstitialPopup>();
+        RawImage image = popup.GetComponentInChildren<RawImage>(true);
+        Assert.True(Host.RunUntil(() => image.texture != null && image.gameObject.activeInHierarchy, 5f));
+
+        // The close button counts down its delay before it can be seen.
+        Assert.True(Child(popup, "CloseTimer").activeSelf);
+        Host.Run(2.1f);
+        Assert.True(Child(popup, "CloseIcon").activeSelf);
+        Assert.True(Host.Click(Child(popup, "CloseButton")));
+        Host.Frame();
+        Assert.True(finished);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<CrossPromotionInterstitialPopup>());
+
+        Assert.False(Umbrella.Instance.CrossPromotion.TryShowCrossPromotionInterstitial("interstitial_end_level"));
+        Restart();
+        Assert.False(Umbrella.Instance.CrossPromotion.TryShowCrossPromotionInterstitial("interstitial_end_level"));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<CrossPromotionInterstitialPopup>());
+    }
+
+    [Fact]
+    public void BootInterstitialShowsOnTheBootAfterItsBootsBeforeFirst()
+    {
+        Boot();
+        Assert.True(RunUntilAdsCached());
+        Restart();
+        Assert.Null(UnityEngine.Object.FindObjectOfType<CrossPromotionInterstitialPopup>());
+        Restart();
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<CrossPromotionInterstitialPopup>());
+    }
+
+    [Fact]
+    public void GdprPopupStoresTheConsentWhichTheNextSettingsUpdateSendsAndARestartShowsNoPopup()
+    {
+        Boot();
+        PopUpGDPR popup = UnityEngine.Object.FindObjectOfType<PopUpGDPR>();
+        Assert.NotNull(popup);
+        Assert.Equal("Your privacy", Child(popup, "Title").GetComponent<Text>().text);
+        Assert.True(Host.Click(popup.GetComponentsInChildren<Button>().Last(b => b.name.StartsWith("LinkButton")).gameObject));
+        Assert.Contains("OpenURL: https://privacy.example", m_log.ToString());
+        Assert.True(Host.Click(Child(popup, "AcceptButton")));
+        Host.Frame();
+        Assert.Null(UnityEngine.Object.FindObjectOfType<PopUpGDPR>());
+        Assert.True(Umbrella.Instance.Core.GetBool("agreed_", false, "1"));
+
+        // The settings are asked for again every 10 minutes; each answer sends the device consent.
+        Umbrella.Instance.GameSettings.InvalidateSettings();
+        Umbrella.Instance.GameSettings.GetGameSettings();
+        string player = Umbrella.Instance.Server.GetPlayerID();
+        Assert.True(Host.RunUntil(() => GameServerHost.GetConsentRecord(player) != null, 10f));
+        JObject consent = (JObject)GameServerHost.GetConsentRecord(player)["consents"].First(c => (string)c["consentID"] == "device_constent");
+        Assert.Equal("consented", (string)consent["status"]);
+
+        Restart();
+        Assert.Null(UnityEngine.Object.FindObjectOfType<PopUpGDPR>());
+    }
+
+    [Theory]
+    [InlineData(5, "OpenURL: https://play.example/gunpuzzle")]
+    [InlineData(2, "OpenURL: mailto:")]
+    public void RatingPopUpAfterALevelSendsAHighRatingToTheStoreAndALowOneToFeedbackOnce(int stars, string opened)
+    {
+        Boot();
+        Wait<GameScreen>();
+        LevelManager.Instance.CompleteLevel();
+        RatePopUp popup = UnityEngine.Object.FindObjectOfType<RatePopUp>();
+        Assert.NotNull(popup);
+        GameObject rateButton = Child(popup, "RateButton");
+        Host.Frame();
+        Assert.False(rateButton.activeSelf);
+
+        Assert.True(Host.Click(Child(popup, "Star" + stars)));
+        Host.Run(1.6f);
+        Assert.True(rateButton.activeSelf);
+        Assert.True(Host.Click(rateButton));
+        Host.Run(0.2f);
+        Assert.Contains(opened, m_log.ToString());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<RatePopUp>());
+
+        LevelManager.Instance.CompleteLevel();
+        Host.Frame();
+        Assert.Null(UnityEngine.Object.FindObjectOfType<RatePopUp>());
+    }
+
+    [Fact]
+    public void StartingAGameOfflineShowsTheForceConnectionPopUpAndPlayDoesNotStart()
+    {
+        Boot(1);
+        StartScreen startScreen = Wait<StartScreen>();
+        Host.InternetReachable = false;
+        startScreen.StartGame();
+        Host.Frame();
+
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<PopUpForceConnection>());
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<StartScreen>());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<GameScreen>());
+    }
+
+    [Fact]
+    public void DebugMenuPagesOpenWithTheirTextsAndButtons()
+    {
+        Boot();
+        EllavioDebugMenu menu = Wait<EllavioDebugMenu>();
+        Host.Frame();
+        Assert.True(Host.Click(Child(menu, "DebugMenuButton")));
+        Func<string[]> texts = () => menu.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
+
+        Assert.Contains("Core", texts());
+        Assert.Contains("PlayerID: " + Umbrella.Instance.Server.GetPlayerID(), texts());
+        Assert.True(Host.Click(Child(menu, "DebugNextButton")));
+        Assert.Contains("Evrario debug: Example text", texts());
+        Assert.True(Host.Click(Child(menu, "DebugPrevButton")));
+        Assert.True(Host.Click(Child(menu, "DebugPrevButton")));
+        Assert.Contains("Debug Menu", texts());
+
+        GameObject visibleButton = menu.GetComponentsInChildren<EllavioDebugButton>().Single().gameObject;
+        Assert.True(Host.Click(visibleButton));
+        Assert.Contains("Button invisible", texts());
+        Assert.True(Host.Click(visibleButton));
+        Assert.Contains("Button visible", texts());
+    }
+
+    [Fact]
+    public void AssertDialogShowsEachMessageIgnoreSkipsItsRepeatsAndCloseShowsTheNext()
+    {
+        Host.Reset(m_save);
+        AssertManager asserts = new AssertManager();
+        asserts.HandleError("Gameplay", "first");
+        asserts.HandleError("Gameplay", "first");
+        asserts.HandleError("Gameplay", "second");
+        Host.Frame();
+        Assert.Contains("Gameplay" + Environment.NewLine + "first", Host.GuiLabels);
+        Assert.Equal(0f, Time.timeScale);
+
+        Host.PressGuiButton("IGNORE");
+        Host.Frame();
+        Host.Frame();
+        Assert.Contains("Gameplay" + Environment.NewLine + "second", Host.GuiLabels);
+        asserts.HandleError("Gameplay", "first");
+
+        Host.PressGuiButton("CLOSE");
+        Host.Frame();
+        Host.Frame();
+        Assert.Empty(Host.GuiLabels);
+        Assert.Equal(1f, Time.timeScale);
+    }
+}

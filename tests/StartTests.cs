@@ -1,0 +1,43 @@
+/*
+ * The start: its scenes on the server stand-in, played from typed commands as a user would.
+ */
+using System;
+using System.IO;
+using Example;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in's host is one static state: the test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class StartTests
+{
+    [Fact]
+    public void TypedCommandsClearTheFirstStageAndARestartKeepsTheGems()
+    {
+        string save = Path.Combine(Path.GetTempPath(), "gunpuzzle-start-" + Guid.NewGuid().ToString("N"));
+        string server = GameServerHost.Start(0);
+        try
+        {
+            GameScene.Start(server, save);
+            foreach (string line in new[] { "wait 2", "press ContinueButton", "wait 0.5", "tap", "wait 2", "press ClaimButton", "wait 2" })
+            {
+                Assert.True(Program.Execute(line));
+            }
+
+            Assert.Equal(1, LevelManager.Instance.Level);
+            Assert.Equal(5, Ellavio.GetInt("GEMS"));
+
+            Host.Quit();
+            GameScene.Start(server, save);
+            Assert.Equal(0, PlayerPrefs.GetInt("CurrentLevel"));
+            Assert.Equal(5, Ellavio.GetInt("GEMS"));
+        }
+        finally
+        {
+            GameServerHost.Stop();
+            Directory.Delete(save, true);
+        }
+    }
+}
