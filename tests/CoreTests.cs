@@ -22,7 +22,10 @@ public class CoreTests : IDisposable
     {
         Host.Reset(Path.Combine(m_save, "done"));
         GameServerHost.Stop();
-        Directory.Delete(m_save, true);
+        if (Directory.Exists(m_save))
+        {
+            Directory.Delete(m_save, true);
+        }
     }
 
     // Quits the running game (saving, as the OS would) and boots it again on the same save.

@@ -10,6 +10,7 @@ using System.Linq;
 using DradaVia;
 using Example;
 using GameServer;
+using MelneZo.GameSettings;
 using PrilaLia;
 using UnityEngine;
 using UnityEngine.UI;
@@ -75,6 +76,13 @@ public class GameplayTests : IDisposable
     private static Gunman Player()
     {
         return Gunmen().First(g => !g.IsEnemy);
+    }
+
+    // The gunman's turn, from -180 to 180 degrees.
+    private static float Yaw(Gunman gunman)
+    {
+        float yaw = gunman.transform.localRotation.eulerAngles.y;
+        return yaw > 180f ? yaw - 360f : yaw;
     }
 
     private static bool Dead(Gunman gunman)
@@ -154,16 +162,16 @@ public class GameplayTests : IDisposable
         {
             Host.Pointer(CENTRE + new Vector3(30f * i, 0f, 0f), true);
             Host.Frame();
-            yaws.Add(player.transform.eulerAngles.y);
+            yaws.Add(Yaw(player));
         }
         Host.Pointer(CENTRE + new Vector3(180f, 0f, 0f), false);
         Host.Frame();
-        Assert.Equal(yaws[yaws.Count - 3], player.transform.eulerAngles.y, 2);
+        Assert.Equal(yaws[yaws.Count - 3], Yaw(player), 2);
         Assert.Equal(Mathf.Round(yaws[0] / 11.25f) * 11.25f, yaws[0], 2);
 
         // Turned back on target, one tap kills the enemy and clears the stage.
-        Drag(-player.transform.eulerAngles.y);
-        Assert.Equal(0f, Mathf.DeltaAngle(0f, player.transform.eulerAngles.y), 2);
+        Drag(-Yaw(player));
+        Assert.Equal(0f, Yaw(player), 2);
         Tap();
         Assert.True(Dead(enemy));
         Assert.False(Dead(player));
@@ -434,7 +442,7 @@ public class GameplayTests : IDisposable
         Ranking ranking = Ranking.Instance;
         RankedPlayer[] players = new RankedPlayer[3];
         Text text = null;
-        TextWriter writer = null;
+        PrilaLia.TextWriter writer = null;
         Host.Build(() =>
         {
             for (int i = 0; i < players.Length; i++)
@@ -442,7 +450,7 @@ public class GameplayTests : IDisposable
                 players[i] = new GameObject("Player" + i).AddComponent<RankedPlayer>();
             }
             text = new GameObject("Text").AddComponent<Text>();
-            writer = text.gameObject.AddComponent<TextWriter>();
+            writer = text.gameObject.AddComponent<PrilaLia.TextWriter>();
         });
         Host.Frame();
         players[0].Init("Bot A");

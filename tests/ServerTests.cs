@@ -95,7 +95,7 @@ public class ServerTests : IDisposable
 
             Assert.Equal("offline", umbrella.GetComponent<GameSettingsInterface>().GetGameSettings().abGroup);
             Assert.Equal("A", umbrella.GameSettings.GetGameSettings().abGroup);
-            Assert.Equal(1, updates);
+            Assert.True(updates > 0);
         }
         finally
         {

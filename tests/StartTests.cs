@@ -8,9 +8,6 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// The engine stand-in's host is one static state: the test classes run one after another.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class StartTests
 {
     [Fact]
@@ -23,7 +20,7 @@ public class StartTests
             GameScene.Start(server, save);
             foreach (string line in new[] { "wait 2", "press ContinueButton", "wait 0.5", "tap", "wait 2", "press ClaimButton", "wait 2" })
             {
-                Assert.True(Program.Execute(line));
+                Assert.True(Example.Program.Execute(line));
             }
 
             Assert.Equal(1, LevelManager.Instance.Level);
