@@ -12,6 +12,8 @@
  *                    on-screen GUI button with that text, such as an ad's "Close")
  *   wait <seconds>   lets the game run for that long
  *   quit
+ *
+ * After aim, tap and press the game runs on for half a second.
  */
 using System;
 using System.Collections.Generic;
@@ -29,6 +31,8 @@ namespace Example
     {
         private const int DRAG_FRAMES = 10;
         private const int HOLD_FRAMES = 4;
+        // After a touch or a click the game runs a little, as it would while the user looks.
+        private const float SETTLE_TIME = 0.5f;
 
         private static string s_screens = "";
         private static string s_gui = "";
@@ -39,13 +43,13 @@ namespace Example
         {
             string server = null;
             string save = Path.GetFullPath("save");
-            for (int i = 0; i + 1 < args.Length; i += 2)
+            for (int i = 0; i < args.Length; i += 2)
             {
-                if (args[i] == "--server")
+                if (args[i] == "--server" && i + 1 < args.Length)
                 {
                     server = args[i + 1];
                 }
-                else if (args[i] == "--save")
+                else if (args[i] == "--save" && i + 1 < args.Length)
                 {
                     save = Path.GetFullPath(args[i + 1]);
                 }
@@ -131,7 +135,8 @@ namespace Example
                 frames += DRAG_FRAMES + HOLD_FRAMES;
             }
             Host.Pointer(start + new Vector3(dx, 0f, 0f), false);
-            Frames(frames + 1);
+            Frames(frames);
+            Run(SETTLE_TIME);
         }
 
         // The active button of that name, the newest when there are several (popups come last).
@@ -155,7 +160,7 @@ namespace Example
             {
                 Console.WriteLine("[start] '" + name + "' cannot be pressed now");
             }
-            Frames(1);
+            Run(SETTLE_TIME);
         }
 
         private static IEnumerable<Button> Buttons()

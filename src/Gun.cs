@@ -1,7 +1,8 @@
 /*
  * A gunman's gun. ShootGun casts a ray along the gun's forward against the level's colliders; the
  * first solid collider that is not the shooter's own gunman and not a dead one (layer 9) is hit. A
- * Damageable there takes damage in the shot's direction at the hit point and a Triggerable is
+ * gunman there takes damage in the shot's direction at the hit point; it falls in its own Update,
+ * through its Damageable, so every gun of a tap fires before anyone falls. A Triggerable there is
  * triggered. A player's gun reports through AimingPerson whether a gunman stands in its line of
  * fire. DropGun lets the gun fall when its gunman dies.
  */
@@ -52,10 +53,10 @@ public class Gun : MonoBehaviour
         RaycastHit hit;
         if (FindTarget(Owner, out hit))
         {
-            Damageable damageable = hit.collider.GetComponentInParent<Damageable>();
-            if (damageable)
+            Gunman gunman = hit.collider.GetComponentInParent<Gunman>();
+            if (gunman)
             {
-                damageable.TakeDamage(transform.forward * SHOT_FORCE, hit.point);
+                gunman.TakeDamage(transform.forward * SHOT_FORCE, hit.point);
             }
 
             Triggerable triggerable = hit.collider.GetComponentInParent<Triggerable>();

@@ -1,7 +1,8 @@
 /*
  * The server layer through the Umbrella's boot and the server stand-in: the levels as worlds, the
- * disk cache on a second start without the server, the server's settings over the offline ones,
- * an error's status code, and the cross promotion settings' kinds.
+ * disk cache on a second start without the server, the consent record that comes back with the
+ * player, the server's settings over the offline ones, an error's status code, and the cross
+ * promotion settings' kinds.
  */
 using System;
 using System.Collections;
@@ -81,6 +82,21 @@ public class ServerTests : IDisposable
         Assert.Equal(player, umbrella.Server.GetPlayerID());
         Assert.Equal("A", umbrella.GameSettings.GetGameSettings().abGroup);
         Assert.Equal(new[] { "Level_2_1", "Level_2_2", "Level_2_Boss" }, new WorldsData().GetWorld(1).Scenes);
+    }
+
+    [Fact]
+    public void APostedConsentComesBackWithThePlayerOnTheNextStart()
+    {
+        Umbrella umbrella = Boot(m_url);
+        new GDPRServer().UpdateGDPRAgreed("terms", true, 1234L);
+        Assert.True(Host.RunUntil(() => !umbrella.Server.HasPendingRequests(), 10f));
+        Host.Quit();
+
+        GDPRConsentRecord record = Boot(m_url).Server.GetGDPRConsentRecord();
+
+        GDPRConsentRecord.Consent consent = Array.Find(record.consents, c => c.consentID == "terms");
+        Assert.Equal("consented", consent.status);
+        Assert.Equal(1234L, consent.deviceTime);
     }
 
     [Fact]

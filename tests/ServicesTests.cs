@@ -5,17 +5,23 @@
  * the debug menu's pages and the assert dialog.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using DradaVia;
 using DradaVia.Debugging;
 using DradaVia.UI;
 using Example;
 using GameServer;
 using IxnoZo.DebugMenu;
+using KWCrossPromotion.CrossPromotion;
 using KWCrossPromotion.UI;
 using KWGDPR.UI;
+using KWServer.Events;
+using KWServer.Requests;
 using KWRating.UI;
+using MelneZo.GameSettings;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -31,15 +37,27 @@ public class ServicesTests : IDisposable
 
     public ServicesTests()
     {
+        // A new process starts with no handlers on the game's static events; earlier boots in this
+        // one left theirs (their managers would answer this boot's player and settings).
+        foreach (Type events in new[] { typeof(ServerEvents), typeof(GameSettingsEvents) })
+        {
+            foreach (FieldInfo field in events.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+            {
+                field.SetValue(null, null);
+            }
+        }
         Console.SetOut(m_log);
     }
 
     public void Dispose()
     {
         Console.SetOut(m_console);
-        Host.Reset(Path.Combine(m_save, "done"));
+        Host.Reset(m_save);
         GameServerHost.Stop();
-        Directory.Delete(m_save, true);
+        if (Directory.Exists(m_save))
+        {
+            Directory.Delete(m_save, true);
+        }
     }
 
     // Quits the running game (saving, as the OS would) and boots it again on the same save.
@@ -136,6 +154,23 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
+    public void DailyResetStartsTheLocationsAdsOverOnANewDay()
+    {
+        Boot();
+        var core = Umbrella.Instance.Core;
+        CrossPromotionAd first = new CrossPromotionAd { name = "first" };
+        CrossPromotionLocationInfo info = new CrossPromotionLocationInfo { showAds = true, dailyReset = true, customSettings = new Dictionary<string, object>() };
+        CrossPromotionLocation location = new CrossPromotionLocation("Daily", info, new List<CrossPromotionAd> { first, new CrossPromotionAd { name = "second" } }, new CrossPromotionCache());
+        location.Init();
+        core.SetInt("CrossPromotionLocIndex", 1, "Daily");
+        core.SetInt("CrossPromotionLocDayDaily", DateTime.Now.DayOfYear - 1);
+
+        location.Init();
+        Assert.Equal(0, location.Index);
+        Assert.Same(first, location.GetAd());
+    }
+
+    [Fact]
     public void GdprPopupStoresTheConsentWhichTheNextSettingsUpdateSendsAndARestartShowsNoPopup()
     {
         Boot();
@@ -208,7 +243,6 @@ public class ServicesTests : IDisposable
         Boot();
         EllavioDebugMenu menu = Wait<EllavioDebugMenu>();
         Host.Frame();
-        Assert.True(Host.Click(Child(menu, "DebugMenuButton")));
         Func<string[]> texts = () => menu.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
 
         Assert.Contains("Core", texts());

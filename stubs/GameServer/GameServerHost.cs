@@ -7,6 +7,7 @@
  * the root ("/img1.png"). Requests name their player in the X-Player-ID header.
  *
  *   POST gunpuzzle/player        a new player (hit "player", countryCode from player.json)
+ *   GET  gunpuzzle/player        the requesting player, with its "gdpr_consent_record" helper
  *   GET  gunpuzzle/levels        levels.json: hits "gunpuzzle_level", helper "level_order"
  *   GET  gunpuzzle/settings      settings.json: hit "game_settings" with the id "settings"
  *   GET  gunpuzzle/products      products.json: hits "product", helpers "product_category",
@@ -158,11 +159,18 @@ namespace GameServer
             switch (route)
             {
                 case "POST gunpuzzle/player":
+                case "GET gunpuzzle/player":
                 {
-                    string id = "player_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-                    JObject newPlayer = Typed("player", ReadData("player.json"));
-                    newPlayer["id"] = id;
-                    return Envelope(new JArray(newPlayer), new JArray());
+                    bool known = route.StartsWith("GET");
+                    JObject answer = Typed("player", ReadData("player.json"));
+                    answer["id"] = known ? player : "player_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+                    JArray helpers = new JArray();
+                    JObject record;
+                    if (known && s_consentRecords.TryGetValue(player, out record))
+                    {
+                        helpers.Add(Typed("gdpr_consent_record", record));
+                    }
+                    return Envelope(new JArray(answer), helpers);
                 }
 
                 case "GET gunpuzzle/levels":

@@ -399,6 +399,7 @@ namespace UnityEngine
             SendToStarted("LateUpdate");
 
             GUI.s_drawn.Clear();
+            GUI.s_buttons.Clear();
             SendToStarted("OnGUI");
 
             (Object obj, float time)[] due = s_destroyQueue.ToArray();

@@ -1,7 +1,8 @@
 /*
  * Stands in for the Unity engine: the immediate-mode GUI (IMGUI) that scripts draw in OnGUI.
- * Nothing is drawn: the texts of boxes and labels are kept for the host (Host.GuiLabels), and a
- * button answers true when the host has pressed it (Host.PressGuiButton).
+ * Nothing is drawn: the texts of boxes, labels and buttons are kept for the host
+ * (Host.GuiLabels, Host.GuiButtons), and a button answers true when the host has pressed it
+ * (Host.PressGuiButton).
  */
 using System.Collections.Generic;
 
@@ -31,8 +32,9 @@ namespace UnityEngine
     public static class GUI
     {
         internal static readonly List<string> s_pressed = new List<string>();
-        // The texts of the boxes and labels drawn in the last OnGUI pass (Host.GuiLabels).
+        // The texts of the boxes and labels, and of the buttons, drawn in the last OnGUI pass.
         internal static readonly List<string> s_drawn = new List<string>();
+        internal static readonly List<string> s_buttons = new List<string>();
 
         public static GUISkin skin { get; } = new GUISkin();
         public static Color backgroundColor { get; set; } = Color.white;
@@ -56,6 +58,7 @@ namespace UnityEngine
         // The next button drawn with a pressed text answers true, once.
         public static bool Button(Rect position, string text, GUIStyle style)
         {
+            s_buttons.Add(text);
             return s_pressed.Remove(text);
         }
     }

@@ -41,6 +41,7 @@ namespace UnityEngine
             AnimationClipInfo.s_clips.Clear();
             GUI.s_pressed.Clear();
             GUI.s_drawn.Clear();
+            GUI.s_buttons.Clear();
             Networking.WebRequests.s_redirects.Clear();
             Physics.Reset();
             Input.Reset();
@@ -148,6 +149,9 @@ namespace UnityEngine
 
         // The texts of the GUI boxes and labels drawn in the last frame.
         public static string[] GuiLabels { get { return GUI.s_drawn.ToArray(); } }
+
+        // The texts of the GUI buttons drawn in the last frame.
+        public static string[] GuiButtons { get { return GUI.s_buttons.ToArray(); } }
 
         // The OS sends the app to the background (true) or brings it back (false).
         public static void Pause(bool paused)

@@ -1,7 +1,8 @@
 /*
- * Stands in for the Unity engine: web access (WWW, UnityWebRequest) over real HTTP with
- * HttpClient. Requests run in the background and scripts poll them (isDone) from coroutines.
- * Host names are resolved through Host.RedirectHost, which points them at this machine.
+ * Stands in for the Unity engine: web access (WWW) over real HTTP with HttpClient, and
+ * UnityWebRequest's URL escaping. Requests run in the background and scripts poll them (isDone)
+ * from coroutines. Host names are resolved through Host.RedirectHost, which points them at this
+ * machine.
  */
 using System;
 using System.Collections.Generic;

@@ -132,6 +132,8 @@ namespace UnityEngine
 
         // The world centre of the shape and the point of the shape closest to p (p itself when inside).
         internal abstract Vector3 WorldCenter { get; }
+        // A radius around WorldCenter that holds the whole shape (to skip pairs far apart).
+        internal abstract float BoundRadius { get; }
         internal abstract Vector3 ClosestPoint(Vector3 p);
         // The distance along the ray (direction normalized) to the shape's surface; origins inside do not hit.
         internal abstract bool Intersect(Ray ray, out float distance, out Vector3 normal);
@@ -176,6 +178,7 @@ namespace UnityEngine
         }
 
         internal override Vector3 WorldCenter { get { return transform.TransformPoint(m_Center); } }
+        internal override float BoundRadius { get { return WorldRadius; } }
 
         internal override Vector3 ClosestPoint(Vector3 p)
         {
@@ -203,6 +206,7 @@ namespace UnityEngine
         public Vector3 size { get { return m_Size; } set { m_Size = value; } }
 
         internal override Vector3 WorldCenter { get { return transform.TransformPoint(m_Center); } }
+        internal override float BoundRadius { get { return (Vector3.Scale(m_Size, transform.lossyScale) * 0.5f).magnitude; } }
 
         internal override Vector3 ClosestPoint(Vector3 p)
         {
@@ -277,6 +281,15 @@ namespace UnityEngine
         public int direction { get { return m_Direction; } set { m_Direction = value; } }
 
         internal override Vector3 WorldCenter { get { return transform.TransformPoint(m_Center); } }
+
+        internal override float BoundRadius
+        {
+            get
+            {
+                Segment(out Vector3 a, out Vector3 b, out float radius);
+                return (b - a).magnitude * 0.5f + radius;
+            }
+        }
 
         // The segment between the centres of the two end spheres, and the world radius.
         void Segment(out Vector3 a, out Vector3 b, out float radius)
@@ -450,28 +463,33 @@ namespace UnityEngine
                 }
             }
 
-            List<Collider> colliders = new List<Collider>();
+            List<(Collider collider, Rigidbody body, Vector3 center, float radius)> shapes = new List<(Collider, Rigidbody, Vector3, float)>();
             foreach (Collider collider in Engine.s_colliders)
             {
                 if (collider.Active)
                 {
-                    colliders.Add(collider);
+                    shapes.Add((collider, collider.attachedRigidbody, collider.WorldCenter, collider.BoundRadius));
                 }
             }
             HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
             List<(Collider, Collider, Vector3)> entered = new List<(Collider, Collider, Vector3)>();
-            for (int i = 0; i < colliders.Count; i++)
+            for (int i = 0; i < shapes.Count; i++)
             {
-                for (int j = i + 1; j < colliders.Count; j++)
+                for (int j = i + 1; j < shapes.Count; j++)
                 {
-                    Collider a = colliders[i];
-                    Collider b = colliders[j];
-                    Rigidbody ra = a.attachedRigidbody;
-                    Rigidbody rb = b.attachedRigidbody;
+                    Collider a = shapes[i].collider;
+                    Collider b = shapes[j].collider;
+                    Rigidbody ra = shapes[i].body;
+                    Rigidbody rb = shapes[j].body;
                     bool trigger = a.isTrigger || b.isTrigger;
                     // Triggers need a body on either side; collisions a moving (non-kinematic) body.
                     bool counts = trigger ? (ra != null || rb != null) : ((ra != null && !ra.isKinematic) || (rb != null && !rb.isKinematic));
-                    if (!counts || (ra != null && ra == rb) || !Overlap(a, b, out Vector3 contact))
+                    if (!counts || (ra != null && ra == rb))
+                    {
+                        continue;
+                    }
+                    float reach = shapes[i].radius + shapes[j].radius;
+                    if ((shapes[i].center - shapes[j].center).sqrMagnitude > reach * reach || !Overlap(a, b, out Vector3 contact))
                     {
                         continue;
                     }

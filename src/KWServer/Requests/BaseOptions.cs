@@ -11,7 +11,7 @@ namespace KWServer.Requests
         public string requestGroupId;
 
         // Both options stay with the client, so nothing of them goes into the request's arguments.
-        public virtual void UpdateArgs(Dictionary<string, object> args)
+        public void UpdateArgs(Dictionary<string, object> args)
         {
         }
     }

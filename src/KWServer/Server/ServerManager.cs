@@ -6,7 +6,8 @@
  * cacheToDisk requests are kept in a cache file under the persistent data path: a later
  * AddRequest of the same request hands the cached objects to its cache callback at once, before
  * it returns, and an answer younger than the request's cache time answers it without a call to
- * the server. The player is made by the server on the first boot and kept in PlayerPrefs.
+ * the server. The player is made by the server on the first boot and kept in PlayerPrefs; its
+ * answer also brings the player's GDPR consent record.
  */
 using System;
 using System.Collections;
@@ -46,6 +47,7 @@ namespace KWServer.Server
         private readonly List<QueuedRequest> m_queue = new List<QueuedRequest>();
         private readonly JObject m_cache;
         private string m_playerID;
+        private GDPRConsentRecord m_gdprConsentRecord;
         private bool m_queueRunning = false;
 
         public ServerManager(string serverURL, bool liveEnvironment)
@@ -89,17 +91,18 @@ namespace KWServer.Server
             return m_queue.Count > 0;
         }
 
-        // The first boot asks the server for a player; later boots keep the one they have.
+        // The player's consent record, from the last player answer (null when none).
+        public GDPRConsentRecord GetGDPRConsentRecord()
+        {
+            return m_gdprConsentRecord;
+        }
+
+        // The first boot has the server make a player (POST); later boots fetch the one they keep (GET).
         public void RequestPlayer()
         {
-            if (GetHasAuthPlayer())
-            {
-                return;
-            }
-
             Request request = new Request()
             {
-                method = "POST",
+                method = GetHasAuthPlayer() ? "GET" : "POST",
                 endpoint = EmbededCoreConfig.AUTH_GAME_ID + "/player",
             };
             AddRequest(request, "ServerManager", null, PlayerReceived, null, 0, -1f);
@@ -107,17 +110,21 @@ namespace KWServer.Server
 
         private void PlayerReceived(ResponseObjectHandler objHandler)
         {
+            m_gdprConsentRecord = objHandler.GetHelperObject<GDPRConsentRecord>();
             Player player = objHandler.GetNumHits() > 0 ? objHandler.GetHitFromIndex<Player>(0) : null;
             if (player == null)
             {
                 return;
             }
 
-            m_playerID = player.objectID;
-            PlayerPrefs.SetString(PLAYER_ID_KEY, m_playerID);
-            PlayerPrefs.Save();
+            if (player.objectID != m_playerID)
+            {
+                m_playerID = player.objectID;
+                PlayerPrefs.SetString(PLAYER_ID_KEY, m_playerID);
+                PlayerPrefs.Save();
+                ServerEvents.SendNewPlayerEvent(player);
+            }
 
-            ServerEvents.SendNewPlayerEvent(player);
             if (!string.IsNullOrEmpty(player.countryCode))
             {
                 ServerEvents.SendServerRecievedCountryCodeEvent();
@@ -184,10 +191,7 @@ namespace KWServer.Server
                     {
                         m_queue.RemoveAt(0);
                         queued.status = QueueStatus.FINISHED;
-                        if (queued.successCallback != null)
-                        {
-                            queued.successCallback(new ResponseObjectHandler(queued.freshCache));
-                        }
+                        Answer(queued.successCallback, new ResponseObjectHandler(queued.freshCache));
                         continue;
                     }
 
@@ -213,10 +217,7 @@ namespace KWServer.Server
                         }
 
                         queued.status = QueueStatus.FINISHED;
-                        if (queued.successCallback != null)
-                        {
-                            queued.successCallback(new ResponseObjectHandler(response));
-                        }
+                        Answer(queued.successCallback, new ResponseObjectHandler(response));
                         continue;
                     }
 
@@ -240,15 +241,30 @@ namespace KWServer.Server
 
                     Debug.LogWarning("Server: " + queued.request.method + " " + queued.request.endpoint + " (" + queued.group + ") "
                         + queued.status + ": " + error["code"] + " " + error["message"]);
-                    if (queued.errorCallback != null)
-                    {
-                        queued.errorCallback(error);
-                    }
+                    Answer(queued.errorCallback, error);
                 }
             }
             finally
             {
                 m_queueRunning = false;
+            }
+        }
+
+        // A callback that throws is logged, so that the requests after it still go out.
+        private static void Answer<T>(Action<T> callback, T answer)
+        {
+            if (callback == null)
+            {
+                return;
+            }
+
+            try
+            {
+                callback(answer);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
             }
         }
 
