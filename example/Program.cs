@@ -139,7 +139,8 @@ namespace Example
             Run(SETTLE_TIME);
         }
 
-        // The active button of that name, the newest when there are several (popups come last).
+        // The active button of that name, the newest when there are several (popups come last), or
+        // else a GUI button with that text.
         private static void Press(string name)
         {
             GameObject found = null;
@@ -151,10 +152,13 @@ namespace Example
                 }
             }
 
-            if (found == null)
+            if (found == null && Array.IndexOf(Host.GuiButtons, name) >= 0)
             {
-                Console.WriteLine("[start] no button '" + name + "' on screen: pressing the GUI button '" + name + "'");
                 Host.PressGuiButton(name);
+            }
+            else if (found == null)
+            {
+                Console.WriteLine("[start] no button '" + name + "' on screen");
             }
             else if (!Host.Click(found))
             {

@@ -23,8 +23,10 @@ public class GameplayTests : IDisposable
     // dragSpeed 5: a drag across the whole screen (1080 pixels) turns the gunmen 500 degrees.
     private const float PIXELS_PER_DEGREE = 1080f / 500f;
 
+    // The gunmen keep the level's enemies in statics until a reset: the next test starts clean.
     public void Dispose()
     {
+        GameplayEvents.SendResetLevelEvent();
         GameServerHost.Stop();
     }
 
@@ -43,6 +45,8 @@ public class GameplayTests : IDisposable
         PlayerPrefs.SetInt("CurrentLevel", world);
         PlayerPrefs.Save();
         GameScene.Start(GameServerHost.Start(0), SAVE);
+        Assert.True(Host.RunUntil(() => GameScene.OpenScreens().Contains(world == 0 ? "GameScreen" : "StartScreen"), 10f));
+        Host.Frame();
     }
 
     private static void Tap()

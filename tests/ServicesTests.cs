@@ -22,7 +22,6 @@ using KWServer.Events;
 using KWServer.Requests;
 using KWRating.UI;
 using MelneZo.GameSettings;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -37,15 +36,6 @@ public class ServicesTests : IDisposable
 
     public ServicesTests()
     {
-        // A new process starts with no handlers on the game's static events; earlier boots in this
-        // one left theirs (their managers would answer this boot's player and settings).
-        foreach (Type events in new[] { typeof(ServerEvents), typeof(GameSettingsEvents) })
-        {
-            foreach (FieldInfo field in events.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-            {
-                field.SetValue(null, null);
-            }
-        }
         Console.SetOut(m_log);
     }
 
@@ -61,14 +51,23 @@ public class ServicesTests : IDisposable
     }
 
     // Quits the running game (saving, as the OS would) and boots it again on the same save.
-    private void Restart(int world = -1)
+    private void Restart()
     {
         Host.Quit();
-        Boot(world);
+        Boot();
     }
 
     private void Boot(int world = -1)
     {
+        // A new process starts with no handlers on the game's static events; earlier boots in this
+        // one left theirs (their managers would answer this boot's player and settings).
+        foreach (Type events in new[] { typeof(ServerEvents), typeof(GameSettingsEvents) })
+        {
+            foreach (FieldInfo field in events.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+            {
+                field.SetValue(null, null);
+            }
+        }
         if (world >= 0)
         {
             Host.PersistentDataPath = m_save;
@@ -104,8 +103,8 @@ public class ServicesTests : IDisposable
         Restart();
 
         StartScreen startScreen = Wait<StartScreen>();
+        Assert.True(Host.RunUntil(() => startScreen.GetComponentInChildren<CrossPromotionAmbient>() != null, 1f));
         CrossPromotionAmbient ambient = startScreen.GetComponentInChildren<CrossPromotionAmbient>();
-        Assert.NotNull(ambient);
         RawImage image = ambient.GetComponentInChildren<RawImage>(true);
         Assert.True(Host.RunUntil(() => image.texture != null && image.gameObject.activeInHierarchy, 5f));
 
@@ -121,8 +120,11 @@ public class ServicesTests : IDisposable
     public void InterstitialShowsItsAdThenCoolsDownAlsoAfterARestart()
     {
         Boot();
+        Umbrella.CrossPromotionAccess crossPromotion = Umbrella.Instance.CrossPromotion;
+        Assert.True(Host.RunUntil(() => crossPromotion.CanShowCrossPromotionInterstitial(), 10f));
+        Assert.False(crossPromotion.IsCrossPromotionCoolingDown());
         bool finished = false;
-        Assert.True(Host.RunUntil(() => Umbrella.Instance.CrossPromotion.TryShowCrossPromotionInterstitial("interstitial_end_level", () => finished = true), 10f));
+        crossPromotion.ShowCrossPromotionInterstitial(() => finished = true, "interstitial_end_level");
         CrossPromotionInterstitialPopup popup = UnityEngine.Object.FindObjectOfType<CrossPromotionInterstitialPopup>();
         RawImage image = popup.GetComponentInChildren<RawImage>(true);
         Assert.True(Host.RunUntil(() => image.texture != null && image.gameObject.activeInHierarchy, 5f));
@@ -136,10 +138,9 @@ public class ServicesTests : IDisposable
         Assert.True(finished);
         Assert.Null(UnityEngine.Object.FindObjectOfType<CrossPromotionInterstitialPopup>());
 
-        Assert.False(Umbrella.Instance.CrossPromotion.TryShowCrossPromotionInterstitial("interstitial_end_level"));
+        Assert.True(crossPromotion.IsCrossPromotionCoolingDown());
         Restart();
-        Assert.False(Umbrella.Instance.CrossPromotion.TryShowCrossPromotionInterstitial("interstitial_end_level"));
-        Assert.Null(UnityEngine.Object.FindObjectOfType<CrossPromotionInterstitialPopup>());
+        Assert.True(Umbrella.Instance.CrossPromotion.IsCrossPromotionCoolingDown());
     }
 
     [Fact]
@@ -171,7 +172,7 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void GdprPopupStoresTheConsentWhichTheNextSettingsUpdateSendsAndARestartShowsNoPopup()
+    public void GdprPopupStoresTheConsentAndTheSettingsUpdatesSyncItWithThePlayersRecordOnTheServer()
     {
         Boot();
         PopUpGDPR popup = UnityEngine.Object.FindObjectOfType<PopUpGDPR>();
@@ -184,16 +185,20 @@ public class ServicesTests : IDisposable
         Assert.Null(UnityEngine.Object.FindObjectOfType<PopUpGDPR>());
         Assert.True(Umbrella.Instance.Core.GetBool("agreed_", false, "1"));
 
-        // The settings are asked for again every 10 minutes; each answer sends the device consent.
+        // The settings are asked for again every 10 minutes: each answer sends the device consent,
+        // and, once the boot has the player's record, the consents that the record lacks.
+        string player = Umbrella.Instance.Server.GetPlayerID();
+        Func<string, string> status = id => (string)GameServerHost.GetConsentRecord(player)?["consents"].FirstOrDefault(c => (string)c["consentID"] == id)?["status"];
         Umbrella.Instance.GameSettings.InvalidateSettings();
         Umbrella.Instance.GameSettings.GetGameSettings();
-        string player = Umbrella.Instance.Server.GetPlayerID();
-        Assert.True(Host.RunUntil(() => GameServerHost.GetConsentRecord(player) != null, 10f));
-        JObject consent = (JObject)GameServerHost.GetConsentRecord(player)["consents"].First(c => (string)c["consentID"] == "device_constent");
-        Assert.Equal("consented", (string)consent["status"]);
+        Assert.True(Host.RunUntil(() => status("device_constent") == "consented", 10f));
+        Assert.Null(status("1"));
 
         Restart();
         Assert.Null(UnityEngine.Object.FindObjectOfType<PopUpGDPR>());
+        Umbrella.Instance.GameSettings.InvalidateSettings();
+        Umbrella.Instance.GameSettings.GetGameSettings();
+        Assert.True(Host.RunUntil(() => status("1") == "consented", 10f));
     }
 
     [Theory]

@@ -1,7 +1,8 @@
 /*
  * The services part of the Umbrella: the rating and cross promotion accesses, and the boot of cross
  * promotion, GDPR consent, rating and the network settings from the components found under the
- * Umbrella. The boot interstitial is tried once, at the end of this boot.
+ * Umbrella, with the player's consent record from the server. The boot interstitial is tried once
+ * the services are up.
  */
 using System;
 using DradaVia.Network;
@@ -48,18 +49,24 @@ namespace DradaVia
                 return m_crossPromotionDisplay.TryShowCrossPromotionAmbient(containerTransform);
             }
 
-            /// <summary>
-            /// Shows the cross promotion interstitial when its location can show one and its
-            /// cooldown since the last one shown has passed.
-            /// </summary>
-            public bool TryShowCrossPromotionInterstitial(string location, Action onFinish = null)
+            public void ShowCrossPromotionInterstitial(Action onFinish, string location)
             {
-                if (m_crossPromotionDisplay.CanShowCrossPromotionInterstitial() && !m_crossPromotionDisplay.IsCrossPromotionCoolingDown())
-                {
-                    m_crossPromotionDisplay.ShowCrossPromotionInterstitial(onFinish, location);
-                    return true;
-                }
-                return false;
+                m_crossPromotionDisplay.ShowCrossPromotionInterstitial(onFinish, location);
+            }
+
+            public bool CanShowCrossPromotionInterstitial()
+            {
+                return m_crossPromotionDisplay.CanShowCrossPromotionInterstitial();
+            }
+
+            public bool IsCrossPromotionCoolingDown()
+            {
+                return m_crossPromotionDisplay.IsCrossPromotionCoolingDown();
+            }
+
+            public bool TryShowBootPromotionInterstitial(Action onFinish = null)
+            {
+                return m_crossPromotionDisplay.TryShowBootPromotionInterstitial(onFinish);
             }
         }
 
@@ -79,6 +86,10 @@ namespace DradaVia
             adsManager.SetCrossPromotionDisplay(crossPromotionDisplay);
             adsManager.SetGDPRManager(gdprManager);
             gdprManager.Initialise(GetComponentInChildren<GDPRInterface>());
+            if (Server.GetGDPRConsentRecord() != null)
+            {
+                gdprManager.SetConsentRecord(Server.GetGDPRConsentRecord());
+            }
 
             RatingsManager ratingsManager = new RatingsManager();
             ratingsManager.Initialise(GetComponentInChildren<RatingInterface>());
@@ -87,7 +98,7 @@ namespace DradaVia
             NetworkSettings = new NetworkSettingsManager();
             NetworkSettings.Initialise(GetComponentInChildren<CoreUI.IDelegate>());
 
-            crossPromotionDisplay.TryShowBootPromotionInterstitial();
+            CrossPromotion.TryShowBootPromotionInterstitial();
         }
     }
 }
