@@ -17,7 +17,6 @@ public class Gun : MonoBehaviour
     private const int DEAD_LAYER = 9;
 
     private bool m_aimingPerson;
-    private bool m_dropped;
 
     public LineRenderer GetAimLine
     {
@@ -32,7 +31,7 @@ public class Gun : MonoBehaviour
     private void Update()
     {
         Gunman owner = Owner;
-        if (m_dropped || owner == null || owner.IsEnemy)
+        if (owner == null || owner.IsEnemy)
         {
             return;
         }
@@ -69,7 +68,6 @@ public class Gun : MonoBehaviour
 
     public void DropGun()
     {
-        m_dropped = true;
         transform.SetParent(Owner.transform.parent, true);
         gameObject.AddComponent<Rigidbody>();
         gameObject.AddComponent<BoxCollider>();

@@ -10,7 +10,9 @@ using System.Linq;
 using DradaVia;
 using Example;
 using GameServer;
+using KWServer.Requests;
 using MelneZo.GameSettings;
+using Newtonsoft.Json.Linq;
 using PrilaLia;
 using UnityEngine;
 using UnityEngine.UI;
@@ -28,6 +30,7 @@ public class GameplayTests : IDisposable
     {
         GameplayEvents.SendResetLevelEvent();
         GameServerHost.Stop();
+        UnityEngine.Purchasing.StoreAccount.SetPaid(false);
     }
 
     // ---------------------------------------------------------------------------------------
@@ -334,6 +337,43 @@ public class GameplayTests : IDisposable
         Assert.Equal("cosmetic_default", ProjectCosmetics.Instance.GetEquippedCosmetic().clientID);
         ProjectCosmetics.Instance.CycleBackwardThroughCosmetics();
         Assert.Equal("cosmetic_fire", ProjectCosmetics.Instance.GetEquippedCosmetic().clientID);
+    }
+
+    [Fact]
+    public void ASubscriptionUnlocksTheVipCosmeticAlsoWhenItIsKnownAtStart()
+    {
+        UnityEngine.Purchasing.StoreAccount.SetPaid(true);
+        Boot();
+        Umbrella.MarketAccess market = Umbrella.Instance.Market;
+        market.BuyProduct(market.GetProductWithCode("gunpuzzle_vip"), (product, result) => { });
+        Host.Run(1f);
+        Assert.Equal("cosmetic_vip", ProjectCosmetics.Instance.GetEquippedCosmetic().clientID);
+        Assert.Equal(1, Player().GetComponentInChildren<VIPCosmetic>().transform.childCount);
+
+        // A lapse took only its ownership away; renewed, the subscription is known at the next start.
+        Umbrella.Instance.Core.SetList("UNLOCKED_ITEMS", new List<string> { "cosmetic_default" });
+        Umbrella.Instance.Core.SaveBucketData();
+        GameScene.Start(GameServerHost.BaseURL, SAVE);
+        Host.Run(1f);
+        Assert.Equal(2, ProjectCosmetics.Instance.NumberOfUnlockedCosmetics());
+    }
+
+    [Fact]
+    public void WorldsFollowTheLevelOrderAndKeepTheLevelsAfterTheLastBoss()
+    {
+        Boot();
+        WorldsData worlds = new WorldsData();
+
+        // A level left out of the order, and a level after the last boss.
+        worlds.GetLevelsSuccess(new ResponseObjectHandler(JObject.Parse(@"{
+            ""hits"": [
+                { ""type"": ""gunpuzzle_level"", ""id"": ""a"", ""client_id"": ""A"", ""level_type"": ""normal"" },
+                { ""type"": ""gunpuzzle_level"", ""id"": ""b"", ""client_id"": ""B"", ""level_type"": ""boss"" },
+                { ""type"": ""gunpuzzle_level"", ""id"": ""c"", ""client_id"": ""C"", ""level_type"": ""normal"" },
+                { ""type"": ""gunpuzzle_level"", ""id"": ""d"", ""client_id"": ""D"", ""level_type"": ""normal"" } ],
+            ""helpers"": [ { ""type"": ""level_order"", ""ordered_level_ids"": [ ""a"", ""b"", ""c"" ] } ] }")));
+        Assert.Equal(new List<string> { "A", "B" }, worlds.GetWorld(0).Scenes);
+        Assert.Equal(new List<string> { "C" }, worlds.GetWorld(1).Scenes);
     }
 
     [Fact]

@@ -2,7 +2,9 @@
  * The start: its scenes on the server stand-in, played from typed commands as a user would.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Example;
 using GameServer;
 using UnityEngine;
@@ -15,10 +17,16 @@ public class StartTests
     {
         string save = Path.Combine(Path.GetTempPath(), "gunpuzzle-start-" + Guid.NewGuid().ToString("N"));
         string server = GameServerHost.Start(0);
+        // A new process starts with no gunmen in Gunman's static sets; earlier boots in this one
+        // left theirs there.
+        foreach (string set in new[] { "s_aliveEnemies", "s_gunmenWithGuns" })
+        {
+            ((HashSet<Gunman>)typeof(Gunman).GetField(set, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+        }
         try
         {
             GameScene.Start(server, save);
-            foreach (string line in new[] { "wait 2", "press ContinueButton", "wait 0.5", "tap", "wait 2", "press ClaimButton", "wait 2" })
+            foreach (string line in new[] { "wait 2", "press ContinueButton", "tap", "wait 2", "press ClaimButton", "wait 2" })
             {
                 Assert.True(Example.Program.Execute(line));
             }
@@ -33,6 +41,7 @@ public class StartTests
         }
         finally
         {
+            GameplayEvents.SendResetLevelEvent();
             GameServerHost.Stop();
             Directory.Delete(save, true);
         }

@@ -308,7 +308,7 @@ namespace PrilaLia
                             {
                                 //Randomly pick from the level chunckes with the correct difficulty
                                 List<string> chunks = Chunks.ChunksByDifficulty[difficultyCheck];
-                                chunkName = chunks[UnityEngine.Random.Range(0, chunks.Count - 1)];
+                                chunkName = chunks[UnityEngine.Random.Range(0, chunks.Count)];
                                 break;
                             }
                         }
