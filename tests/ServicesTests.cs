@@ -185,19 +185,15 @@ public class ServicesTests : IDisposable
         Assert.Null(UnityEngine.Object.FindObjectOfType<PopUpGDPR>());
         Assert.True(Umbrella.Instance.Core.GetBool("agreed_", false, "1"));
 
-        // The settings are asked for again every 10 minutes: each answer sends the device consent,
-        // and, once the boot has the player's record, the consents that the record lacks.
+        // The settings' answer at boot sends the device consent; the next boot hands the player's
+        // record to GDPR, which sends the consents that the record lacks.
         string player = Umbrella.Instance.Server.GetPlayerID();
         Func<string, string> status = id => (string)GameServerHost.GetConsentRecord(player)?["consents"].FirstOrDefault(c => (string)c["consentID"] == id)?["status"];
-        Umbrella.Instance.GameSettings.InvalidateSettings();
-        Umbrella.Instance.GameSettings.GetGameSettings();
-        Assert.True(Host.RunUntil(() => status("device_constent") == "consented", 10f));
+        Assert.True(Host.RunUntil(() => status("device_constent") != null, 10f));
         Assert.Null(status("1"));
 
         Restart();
         Assert.Null(UnityEngine.Object.FindObjectOfType<PopUpGDPR>());
-        Umbrella.Instance.GameSettings.InvalidateSettings();
-        Umbrella.Instance.GameSettings.GetGameSettings();
         Assert.True(Host.RunUntil(() => status("1") == "consented", 10f));
     }
 

@@ -2,8 +2,9 @@
  * The server part of the Umbrella's boot: the request queue (to the URL of the scene's
  * ServerInterface), the game's server object types, the player, and the game settings (offline
  * ones from the scene's GameSettingsInterface until the server answers). It then asks for the
- * settings and the levels and waits until the queue has answered everything, so that the levels
- * are in the disk cache, and thus answered at once, when the game first asks for them.
+ * settings and the levels; the boot waits for their answers once the other parts have started
+ * (so that they hear the settings arrive), and the levels are then in the disk cache, and thus
+ * answered at once, when the game first asks for them.
  */
 using System.Collections;
 using GameRequests;
@@ -41,7 +42,6 @@ namespace DradaVia
             GameSettings.Initialise(GetComponentInChildren<GameSettingsInterface>());
             GameSettings.GetGameSettings();
             new LevelServer(new BootLevels()).GetLevels();
-            yield return new WaitWhile(Server.HasPendingRequests);
         }
     }
 }

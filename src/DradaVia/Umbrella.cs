@@ -300,6 +300,7 @@ namespace DradaVia
             yield return BootServer();
             BootMarket();
             BootServices();
+            yield return new WaitWhile(Server.HasPendingRequests);
             IsBooted = true;
             if (!string.IsNullOrEmpty(m_firstScene))
             {
