@@ -2,43 +2,19 @@
  * The framework's core through the booted game and the server stand-in: saved values across a
  * restart, a popup's close callback, the end of an animation state, and the use stats.
  */
-using System;
 using System.Collections.Generic;
-using System.IO;
 using DradaVia;
 using DradaVia.Stats;
 using DradaVia.UI;
-using Example;
-using GameServer;
 using UnityEngine;
 using Xunit;
 
-public class CoreTests : IDisposable
+public class CoreTests : TestGame
 {
-    private readonly string m_url = GameServerHost.Start(0);
-    private readonly string m_save = Path.Combine(Path.GetTempPath(), "gunpuzzle-core-" + Guid.NewGuid().ToString("N"));
-
-    public void Dispose()
-    {
-        Host.Reset(Path.Combine(m_save, "done"));
-        GameServerHost.Stop();
-        if (Directory.Exists(m_save))
-        {
-            Directory.Delete(m_save, true);
-        }
-    }
-
-    // Quits the running game (saving, as the OS would) and boots it again on the same save.
-    private void Restart()
-    {
-        Host.Quit();
-        GameScene.Start(m_url, m_save);
-    }
-
     [Fact]
     public void SavedValuesSurviveARestart()
     {
-        GameScene.Start(m_url, m_save);
+        StartGame();
         Umbrella.CoreAccess core = Umbrella.Instance.Core;
         core.SetInt("GEMS", 12);
         core.SetInt("repeat_shown_count", 3, storageKey: "offer_a");
@@ -60,7 +36,7 @@ public class CoreTests : IDisposable
     [Fact]
     public void APopupCallsBackOnClose()
     {
-        GameScene.Start(m_url, m_save);
+        StartGame();
         bool closed = false;
         PopUpInfo popup = PopUpBase.ShowPopup<PopUpInfo>("Prefabs/Popups/PopUpInfo", () => closed = true);
         popup.Init("Body");
@@ -107,7 +83,7 @@ public class CoreTests : IDisposable
     [Fact]
     public void UseStatsCountBootsAndSessions()
     {
-        GameScene.Start(m_url, m_save);
+        StartGame();
         UseStatsManager stats = Umbrella.Instance.Core.GetUseStats();
         Assert.Equal(1, stats.GetNumberOfBoots());
         Assert.Equal(1, stats.GetNumberOfSessions());

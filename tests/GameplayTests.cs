@@ -5,11 +5,9 @@
  */
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using DradaVia;
 using Example;
-using GameServer;
 using KWServer.Requests;
 using MelneZo.GameSettings;
 using Newtonsoft.Json.Linq;
@@ -18,19 +16,16 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class GameplayTests : IDisposable
+public class GameplayTests : TestGame
 {
-    private static readonly string SAVE = Path.Combine(Path.GetTempPath(), "gunpuzzle-gameplay-tests");
     private static readonly Vector3 CENTRE = new Vector3(540f, 960f, 0f);
     // dragSpeed 5: a drag across the whole screen (1080 pixels) turns the gunmen 500 degrees.
     private const float PIXELS_PER_DEGREE = 1080f / 500f;
 
-    // The gunmen keep the level's enemies in statics until a reset: the next test starts clean.
-    public void Dispose()
+    public override void Dispose()
     {
-        GameplayEvents.SendResetLevelEvent();
-        GameServerHost.Stop();
         UnityEngine.Purchasing.StoreAccount.SetPaid(false);
+        base.Dispose();
     }
 
     // ---------------------------------------------------------------------------------------
@@ -38,16 +33,12 @@ public class GameplayTests : IDisposable
     // ---------------------------------------------------------------------------------------
 
     // A fresh save on the given world, booted until the game has opened its first screen.
-    private static void Boot(int world = 0)
+    private void Boot(int world = 0)
     {
-        if (Directory.Exists(SAVE))
-        {
-            Directory.Delete(SAVE, true);
-        }
-        Host.Reset(SAVE);
+        Host.Reset(m_save);
         PlayerPrefs.SetInt("CurrentLevel", world);
         PlayerPrefs.Save();
-        GameScene.Start(GameServerHost.Start(0), SAVE);
+        StartGame();
         Assert.True(Host.RunUntil(() => GameScene.OpenScreens().Contains(world == 0 ? "GameScreen" : "StartScreen"), 10f));
         Host.Frame();
     }
@@ -251,7 +242,7 @@ public class GameplayTests : IDisposable
         Assert.Equal("Level_2_1", LevelManager.Instance.GetCurrentSceneName());
         Assert.Equal(Vector3.zero, UnityEngine.Object.FindObjectOfType<Chunk>().transform.position);
         Tap();
-        Assert.True(GameScene.OpenScreens().Contains("GameScreen"));
+        Assert.Contains("GameScreen", GameScene.OpenScreens());
         Assert.True(Shown("Tip"));
         Assert.Equal(Text("Tutorial.UnlimitedBullets"), Find("Tip").GetComponent<Text>().text);
     }
@@ -302,7 +293,7 @@ public class GameplayTests : IDisposable
         Assert.Equal(GameStates.STATE_MENU, GameManager.Instance.GameState);
         Assert.True(Shown("FTUE"));
         Tap();
-        Assert.False(Gunmen().Any(Dead));
+        Assert.DoesNotContain(Gunmen(), Dead);
 
         CloseTutorial();
         Assert.False(Shown("FTUE"));
@@ -353,7 +344,7 @@ public class GameplayTests : IDisposable
         // A lapse took only its ownership away; renewed, the subscription is known at the next start.
         Umbrella.Instance.Core.SetList("UNLOCKED_ITEMS", new List<string> { "cosmetic_default" });
         Umbrella.Instance.Core.SaveBucketData();
-        GameScene.Start(GameServerHost.BaseURL, SAVE);
+        StartGame();
         Host.Run(1f);
         Assert.Equal(2, ProjectCosmetics.Instance.NumberOfUnlockedCosmetics());
     }
@@ -423,13 +414,9 @@ public class GameplayTests : IDisposable
     // PrilaLia pieces on their own
     // ---------------------------------------------------------------------------------------
 
-    private static void Fresh()
+    private void Fresh()
     {
-        if (Directory.Exists(SAVE))
-        {
-            Directory.Delete(SAVE, true);
-        }
-        Host.Reset(SAVE);
+        Host.Reset(m_save);
     }
 
     [Fact]

@@ -8,9 +8,7 @@ using System;
 using System.IO;
 using System.Linq;
 using DradaVia;
-using Example;
 using FensaTec.Ads;
-using GameServer;
 using KWCrossPromotion.UI;
 using RaldaTix.Events;
 using RaldaTix.Market;
@@ -21,10 +19,8 @@ using UnityEngine.UI;
 using Xunit;
 using PurchaseResult = RaldaTix.Market.ProductManager.PurchaseResult;
 
-public class MarketTests : IDisposable
+public class MarketTests : TestGame
 {
-    private readonly string m_url = GameServerHost.Start(0);
-    private readonly string m_save = Path.Combine(Path.GetTempPath(), "gunpuzzle-market-" + Guid.NewGuid().ToString("N"));
     private int m_productsFetched;
 
     public MarketTests()
@@ -33,16 +29,11 @@ public class MarketTests : IDisposable
         MarketEvents.ProductsFetched += CountProductsFetched;
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
         MarketEvents.ProductsFetched -= CountProductsFetched;
         StoreAccount.SetPaid(false);
-        Host.Reset(Path.Combine(m_save, "done"));
-        GameServerHost.Stop();
-        if (Directory.Exists(m_save))
-        {
-            Directory.Delete(m_save, true);
-        }
+        base.Dispose();
     }
 
     private void CountProductsFetched()
@@ -57,7 +48,7 @@ public class MarketTests : IDisposable
         Host.PersistentDataPath = m_save;
         PlayerPrefs.SetInt("CurrentLevel", 1);
         PlayerPrefs.Save();
-        GameScene.Start(m_url, m_save);
+        StartGame();
         Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartScreen>() != null && m_productsFetched > 0, 10f));
     }
 

@@ -6,7 +6,6 @@
  */
 using System;
 using System.Collections;
-using System.IO;
 using DradaVia;
 using GameServer;
 using KWCrossPromotion.CrossPromotion;
@@ -16,22 +15,13 @@ using MelneZo.GameSettings;
 using UnityEngine;
 using Xunit;
 
-public class ServerTests : IDisposable
+public class ServerTests : TestGame
 {
-    private readonly string m_url = GameServerHost.Start(0);
-    private readonly string m_save = Path.Combine(Path.GetTempPath(), "gunpuzzle-server-" + Guid.NewGuid().ToString("N"));
-
-    public void Dispose()
-    {
-        GameServerHost.Stop();
-        Host.Reset(Path.Combine(m_save, "done"));
-        Directory.Delete(m_save, true);
-    }
-
     // A boot scene with the Umbrella and the server's delegates only; runs until the server part
     // of the boot has its answers.
     private Umbrella Boot(string url)
     {
+        NewProcess();
         Host.Reset(m_save);
         Umbrella umbrella = null;
         Host.Build(() =>

@@ -8,29 +8,23 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using DradaVia;
 using DradaVia.Debugging;
 using DradaVia.UI;
-using Example;
 using GameServer;
 using IxnoZo.DebugMenu;
 using KWCrossPromotion.CrossPromotion;
 using KWCrossPromotion.UI;
 using KWGDPR.UI;
-using KWServer.Events;
 using KWServer.Requests;
 using KWRating.UI;
-using MelneZo.GameSettings;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
 
-public class ServicesTests : IDisposable
+public class ServicesTests : TestGame
 {
-    private readonly string m_url = GameServerHost.Start(0);
-    private readonly string m_save = Path.Combine(Path.GetTempPath(), "gunpuzzle-services-" + Guid.NewGuid().ToString("N"));
     private readonly TextWriter m_console = Console.Out;
     private readonly StringWriter m_log = new StringWriter();
 
@@ -39,42 +33,21 @@ public class ServicesTests : IDisposable
         Console.SetOut(m_log);
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
         Console.SetOut(m_console);
-        Host.Reset(m_save);
-        GameServerHost.Stop();
-        if (Directory.Exists(m_save))
-        {
-            Directory.Delete(m_save, true);
-        }
-    }
-
-    // Quits the running game (saving, as the OS would) and boots it again on the same save.
-    private void Restart()
-    {
-        Host.Quit();
-        Boot();
+        base.Dispose();
     }
 
     private void Boot(int world = -1)
     {
-        // A new process starts with no handlers on the game's static events; earlier boots in this
-        // one left theirs (their managers would answer this boot's player and settings).
-        foreach (Type events in new[] { typeof(ServerEvents), typeof(GameSettingsEvents) })
-        {
-            foreach (FieldInfo field in events.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-            {
-                field.SetValue(null, null);
-            }
-        }
         if (world >= 0)
         {
             Host.PersistentDataPath = m_save;
             PlayerPrefs.SetInt("CurrentLevel", world);
             PlayerPrefs.Save();
         }
-        GameScene.Start(m_url, m_save);
+        StartGame();
     }
 
     private static T Wait<T>() where T : UnityEngine.Object

@@ -300,7 +300,7 @@ namespace DradaVia
             yield return BootServer();
             BootMarket();
             BootServices();
-            yield return new WaitWhile(Server.HasPendingRequests);
+            yield return new WaitWhile(() => Server.HasPendingRequests("GameSettingsServer") || Server.HasPendingRequests("LevelServer"));
             IsBooted = true;
             if (!string.IsNullOrEmpty(m_firstScene))
             {

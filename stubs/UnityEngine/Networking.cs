@@ -128,6 +128,8 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly Task<Networking.WebResponse> m_task;
+        // As in Unity, an answer is handed over between frames: never in the frame that asked.
+        readonly int m_frame = Time.frameCount;
 
         public WWW(string url) : this(url, null, null)
         {
@@ -144,7 +146,7 @@ namespace UnityEngine
         }
 
         public string url { get; }
-        public bool isDone { get { return m_task.IsCompleted; } }
+        public bool isDone { get { return m_task.IsCompleted && Time.frameCount != m_frame; } }
         public override bool keepWaiting { get { return !isDone; } }
 
         Networking.WebResponse Response { get { return isDone ? m_task.Result : new Networking.WebResponse(); } }

@@ -91,6 +91,11 @@ namespace KWServer.Server
             return m_queue.Count > 0;
         }
 
+        public bool HasPendingRequests(string requestGroup)
+        {
+            return m_queue.Exists(queued => queued.group == requestGroup);
+        }
+
         // The player's consent record, from the last player answer (null when none).
         public GDPRConsentRecord GetGDPRConsentRecord()
         {
