@@ -6,6 +6,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -193,16 +194,15 @@ public class EngineTests
         ignored.transform.position = new Vector3(0f, 0f, 3f);
         ignored.AddComponent<SphereCollider>().radius = 1f;
 
-        Assert.True(Physics.Raycast(Vector3.zero, Vector3.forward, out RaycastHit hit, 100f, ~(1 << 9)));
+        RaycastHit hit = Physics.RaycastAll(Vector3.zero, Vector3.forward, 100f, ~(1 << 9)).OrderBy(h => h.distance).First();
         Assert.Same(capsule.transform, hit.transform);
         Assert.Equal(4.5f, hit.distance, 3);
 
         capsule.SetActive(false);
-        Assert.True(Physics.Raycast(new Ray(new Vector3(0f, 0.4f, -5f), Vector3.forward), out hit, 100f, ~(1 << 9)));
+        hit = Assert.Single(Physics.RaycastAll(new Vector3(0f, 0.4f, -5f), Vector3.forward, 100f, ~(1 << 9)));
         Assert.Same(box.transform, hit.transform);
         Assert.Equal(13f, hit.distance, 3);
         Assert.Equal(new Vector3(0f, 0f, -1f), hit.normal);
-        Assert.Single(Physics.RaycastAll(new Vector3(0f, 0.4f, -5f), Vector3.forward, 100f, ~(1 << 9)));
     }
 
     class TriggerProbe : MonoBehaviour

@@ -377,31 +377,6 @@ namespace UnityEngine
 
         static readonly HashSet<(Collider, Collider)> s_touching = new HashSet<(Collider, Collider)>();
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(new Ray(origin, direction), out RaycastHit hit, maxDistance, layerMask);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            hitInfo = default(RaycastHit);
-            bool found = false;
-            foreach (RaycastHit hit in RaycastAll(ray, maxDistance, layerMask))
-            {
-                if (!found || hit.distance < hitInfo.distance)
-                {
-                    hitInfo = hit;
-                    found = true;
-                }
-            }
-            return found;
-        }
-
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return RaycastAll(new Ray(origin, direction), maxDistance, layerMask);

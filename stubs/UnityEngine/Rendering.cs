@@ -88,12 +88,6 @@ namespace UnityEngine
                 m_colors[index] = value;
             }
         }
-
-        public Color GetColor(string name)
-        {
-            int index = m_names.IndexOf(name);
-            return index < 0 ? Color.white : m_colors[index];
-        }
     }
 
     public class Renderer : Component
