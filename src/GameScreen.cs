@@ -262,7 +262,7 @@ public class GameScreen : DradaVia.UI.Screen
     private IEnumerator DelaySuccess(System.Action callBack)
     {
         var gameSettings = Umbrella.Instance.GameSettings.GetGameSettings();
-        var delay = gameSettings.gameplaySettings.endOfStageDelay / 1000f;
+        var delay = (int) (gameSettings.gameplaySettings.endOfStageDelay / 1000);
         yield return new WaitForSecondsRealtime(delay);
 
         callBack();

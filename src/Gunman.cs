@@ -614,6 +614,8 @@ public class Gunman : MonoBehaviour, IDamageable
     private void GameplayEvents_ResetLevelEvent()
     {
         ResetGunmanConfig();
+        // The gunmen of the level being reset stay until the end of the frame: their LateUpdate must not complete it.
+        s_levelCompleteNotified = true;
     }
 
     // Used if the player has cleared the map of all bad guys

@@ -182,13 +182,12 @@ public class GameplayTests : TestGame
     {
         Boot();
         CloseTutorial();
-        Settings().gameplaySettings.endOfStageDelay = 1500;
         Chunk firstChunk = UnityEngine.Object.FindObjectOfType<Chunk>();
         Vector3 camera = Camera.main.transform.position;
 
         Tap();
         Assert.Equal(GameStates.INBETWEEN_STAGES, GameManager.Instance.GameState);
-        Host.Run(1.2f);
+        Host.Run(0.8f);
         Assert.False(Shown("StageComplete"));
         Click("StageComplete/ClaimButton");
         Assert.Equal(5, GemManager.Instance.gems);
@@ -270,6 +269,21 @@ public class GameplayTests : TestGame
         Assert.Equal(0, LevelManager.Instance.Level);
         Assert.False(Dead(Player()));
         Assert.True(Player().CanShoot);
+    }
+
+    [Fact]
+    public void RetryReloadsTheStageWithItsEnemiesStandingUntilTheyAreShot()
+    {
+        Boot(1);
+        Tap();
+        Click("RetryButton");
+        Host.Run(2f);
+        Assert.Equal(0, LevelManager.Instance.Level);
+        Assert.Equal(GameStates.STATE_PLAY, GameManager.Instance.GameState);
+        Assert.DoesNotContain(Gunmen(), Dead);
+
+        Tap();
+        Assert.Equal(1, LevelManager.Instance.Level);
     }
 
     [Fact]
@@ -535,6 +549,27 @@ public class GameplayTests : TestGame
         {
             Assert.Contains(bucket[bucket.Count - 1], picked);
         }
+    }
+
+    [Fact]
+    public void ASimpleListScenarioPastTheListIsUnloadedWhole()
+    {
+        Fresh();
+        // Each chunk scene holds a light beside its chunk root: it goes only with the scene.
+        foreach (string chunk in new[] { Chunks.StarterChunk, Chunks.InBetweenChunk, Chunks.FinalChunk }.Concat(Chunks.SimpleLevels))
+        {
+            string name = chunk;
+            Host.RegisterScene(name, () => { new GameObject(name).AddComponent<Chunk>(); new GameObject(name + " light"); });
+        }
+        ScenarioManager.Instance.Configure(ScenarioManager.Loader.LOAD_SIMPLE);
+
+        int index = Chunks.SimpleLevels.Length + 2;
+        ScenarioManager.Instance.GenerateScenario(index, null, true);
+        Host.Frame();
+        Assert.Equal(Chunks.SimpleLevels[Chunks.SimpleLevels.Length - 1], ScenarioManager.Instance.GetChunksForLevel(index)[1].name);
+        ScenarioManager.Instance.CleanScenario(index, null);
+        Host.Run(0.1f);
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name.EndsWith(" light"));
     }
 
     [Fact]

@@ -214,12 +214,13 @@ namespace PrilaLia
             if (m_loader == Loader.LOAD_SIMPLE)
             {
                 // Indices past the simple list load its last entry.
-                if (scenarioIndex >= Chunks.SimpleLevels.Length)
+                int simpleIndex = scenarioIndex;
+                if (simpleIndex >= Chunks.SimpleLevels.Length)
                 {
-                    scenarioIndex = Chunks.SimpleLevels.Length - 1;
+                    simpleIndex = Chunks.SimpleLevels.Length - 1;
                 }
 
-                string chunkName = Chunks.SimpleLevels[scenarioIndex];
+                string chunkName = Chunks.SimpleLevels[simpleIndex];
                 this.LoadChunk(chunkName, scenarioIndex);
                 this.LoadChunk(Chunks.InBetweenChunk, scenarioIndex);
             }
