@@ -85,6 +85,8 @@ public class MarketTests : TestGame
     {
         Boot();
         GameObject button = UnityEngine.Object.FindObjectOfType<NoAdsButton>().gameObject;
+        // With ads on, the banner shows after its delay: the cross promotion's, as the server has one for every banner slot.
+        Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<CrossPromotionBanner>() != null, 6f));
         StoreAccount.SetPaid(true);
 
         Assert.Equal(PurchaseResult.SUCCESS, BuyNoAds());
@@ -93,6 +95,7 @@ public class MarketTests : TestGame
         Assert.True(Umbrella.Instance.Market.HasPurchasedNoAds());
         Assert.False(Ads().GetAdsEnabled());
         Assert.False(button.activeSelf);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<CrossPromotionBanner>());
     }
 
     [Fact]
@@ -165,27 +168,6 @@ public class MarketTests : TestGame
 
         Assert.True(finished);
         Assert.Contains("showPosAds(intervalmainmenu, TryToShowInterstitial-location:interstitial_retry)", log.ToString());
-    }
-
-    // The server's cross promotion has a banner for every banner slot, so the banner shown is either
-    // the network's or the cross promotion's.
-    private static bool BannerShowing()
-    {
-        return IronSource.Agent.IsBannerShowing || UnityEngine.Object.FindObjectOfType<CrossPromotionBanner>() != null;
-    }
-
-    [Fact]
-    public void BannerLoadsAfterItsDelayWhenAdsAreOnAndGoesWhenNoAdsIsOwned()
-    {
-        Boot();
-        Assert.False(BannerShowing());
-
-        Assert.True(Host.RunUntil(BannerShowing, 6f));
-
-        StoreAccount.SetPaid(true);
-        Assert.Equal(PurchaseResult.SUCCESS, BuyNoAds());
-        Host.Frame();
-        Assert.False(BannerShowing());
     }
 
     [Fact]

@@ -9,6 +9,8 @@ using System.Collections;
 using DradaVia;
 using GameServer;
 using KWCrossPromotion.CrossPromotion;
+using KWGDPR.GDPR;
+using KWGDPR.Interface;
 using KWServer.Requests;
 using KWServer.Server;
 using MelneZo.GameSettings;
@@ -17,8 +19,8 @@ using Xunit;
 
 public class ServerTests : TestGame
 {
-    // A boot scene with the Umbrella and the server's delegates only; runs until the server part
-    // of the boot has its answers.
+    // A boot scene with the Umbrella, the server's delegates and the GDPR data only; runs until the
+    // server part of the boot has its answers.
     private Umbrella Boot(string url)
     {
         NewProcess();
@@ -30,6 +32,10 @@ public class ServerTests : TestGame
             go.AddComponent<GameSaveDataInterface>();
             go.AddComponent<GameServerInterface>().ServerURL = url;
             go.AddComponent<GameSettingsInterface>();
+            // GDPR hears the settings arrive and syncs the player's consent record: as in the game, it has its data.
+            GDPRData gdpr = ScriptableObject.CreateInstance<GDPRData>();
+            gdpr.version = "1";
+            Example.GameScene.Set(go.AddComponent<GDPRInterface>(), "m_gdprData", gdpr);
             umbrella = go.AddComponent<Umbrella>();
         });
         Assert.True(Host.RunUntil(() => umbrella.GameSettings != null && !umbrella.Server.HasPendingRequests(), 30f));

@@ -1,6 +1,6 @@
 /*
  * The services through the booted game and the server stand-in: cross promotion (the ambient ad on
- * the start screen, the interstitial and its cooldown, the boot interstitial), the GDPR popup and
+ * the start screen, the boot interstitial and its close countdown), the GDPR popup and
  * the consent on the server, the rating popup after a level, the force-connection popup offline,
  * the debug menu's pages and the assert dialog.
  */
@@ -90,15 +90,15 @@ public class ServicesTests : TestGame
     }
 
     [Fact]
-    public void InterstitialShowsItsAdThenCoolsDownAlsoAfterARestart()
+    public void BootInterstitialShowsOnTheBootAfterItsBootsBeforeFirstAndClosesAfterItsCountdown()
     {
         Boot();
-        Umbrella.CrossPromotionAccess crossPromotion = Umbrella.Instance.CrossPromotion;
-        Assert.True(Host.RunUntil(() => crossPromotion.CanShowCrossPromotionInterstitial(), 10f));
-        Assert.False(crossPromotion.IsCrossPromotionCoolingDown());
-        bool finished = false;
-        crossPromotion.ShowCrossPromotionInterstitial(() => finished = true, "interstitial_end_level");
+        Assert.True(RunUntilAdsCached());
+        Restart();
+        Assert.Null(UnityEngine.Object.FindObjectOfType<CrossPromotionInterstitialPopup>());
+        Restart();
         CrossPromotionInterstitialPopup popup = UnityEngine.Object.FindObjectOfType<CrossPromotionInterstitialPopup>();
+        Assert.NotNull(popup);
         RawImage image = popup.GetComponentInChildren<RawImage>(true);
         Assert.True(Host.RunUntil(() => image.texture != null && image.gameObject.activeInHierarchy, 5f));
 
@@ -108,23 +108,7 @@ public class ServicesTests : TestGame
         Assert.True(Child(popup, "CloseIcon").activeSelf);
         Assert.True(Host.Click(Child(popup, "CloseButton")));
         Host.Frame();
-        Assert.True(finished);
         Assert.Null(UnityEngine.Object.FindObjectOfType<CrossPromotionInterstitialPopup>());
-
-        Assert.True(crossPromotion.IsCrossPromotionCoolingDown());
-        Restart();
-        Assert.True(Umbrella.Instance.CrossPromotion.IsCrossPromotionCoolingDown());
-    }
-
-    [Fact]
-    public void BootInterstitialShowsOnTheBootAfterItsBootsBeforeFirst()
-    {
-        Boot();
-        Assert.True(RunUntilAdsCached());
-        Restart();
-        Assert.Null(UnityEngine.Object.FindObjectOfType<CrossPromotionInterstitialPopup>());
-        Restart();
-        Assert.NotNull(UnityEngine.Object.FindObjectOfType<CrossPromotionInterstitialPopup>());
     }
 
     [Fact]

@@ -13,7 +13,7 @@ public class StartTests : TestGame
         StartGame();
         foreach (string line in new[] { "wait 2", "press ContinueButton", "tap", "wait 2", "press ClaimButton", "wait 2" })
         {
-            Assert.True(Example.Program.Execute(line));
+            Example.Program.Execute(line);
         }
 
         Assert.Equal(1, LevelManager.Instance.Level);

@@ -49,21 +49,6 @@ namespace DradaVia
                 return m_crossPromotionDisplay.TryShowCrossPromotionAmbient(containerTransform);
             }
 
-            public void ShowCrossPromotionInterstitial(Action onFinish, string location)
-            {
-                m_crossPromotionDisplay.ShowCrossPromotionInterstitial(onFinish, location);
-            }
-
-            public bool CanShowCrossPromotionInterstitial()
-            {
-                return m_crossPromotionDisplay.CanShowCrossPromotionInterstitial();
-            }
-
-            public bool IsCrossPromotionCoolingDown()
-            {
-                return m_crossPromotionDisplay.IsCrossPromotionCoolingDown();
-            }
-
             public bool TryShowBootPromotionInterstitial(Action onFinish = null)
             {
                 return m_crossPromotionDisplay.TryShowBootPromotionInterstitial(onFinish);

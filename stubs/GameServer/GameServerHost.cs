@@ -1,13 +1,15 @@
 /*
  * Stands in for the game's backend server: a small HTTP server on 127.0.0.1 that answers the
- * requests of the game's server layer from the JSON files in its data folder, and keeps what is
- * posted to it (players, purchases, subscriptions, consent records) in memory, answering from it.
+ * requests of the game's server layer from the JSON files in its data folder, and keeps the
+ * subscriptions and consent records posted to it in memory, answering from them. Players are not
+ * kept: any player id is answered with the player.json template.
  * Every answer is {"hits":[...], "helpers":[...]}, each object with its "type" and "id"; a refused
  * request answers an HTTP error status with {"message": ...}. Files under data/files are served at
  * the root ("/img1.png"). Requests name their player in the X-Player-ID header.
  *
  *   POST gunpuzzle/player        a new player (hit "player", countryCode from player.json)
- *   GET  gunpuzzle/player        the requesting player, with its "gdpr_consent_record" helper
+ *   GET  gunpuzzle/player        the template with the requesting player's id, and its
+ *                                "gdpr_consent_record" helper
  *   GET  gunpuzzle/levels        levels.json: hits "gunpuzzle_level", helper "level_order"
  *   GET  gunpuzzle/settings      settings.json: hit "game_settings" with the id "settings"
  *   GET  gunpuzzle/products      products.json: hits "product", helpers "product_category",

@@ -196,7 +196,7 @@ namespace KWServer.Server
                     {
                         m_queue.RemoveAt(0);
                         queued.status = QueueStatus.FINISHED;
-                        Answer(queued.successCallback, new ResponseObjectHandler(queued.freshCache));
+                        queued.successCallback?.Invoke(new ResponseObjectHandler(queued.freshCache));
                         continue;
                     }
 
@@ -222,7 +222,7 @@ namespace KWServer.Server
                         }
 
                         queued.status = QueueStatus.FINISHED;
-                        Answer(queued.successCallback, new ResponseObjectHandler(response));
+                        queued.successCallback?.Invoke(new ResponseObjectHandler(response));
                         continue;
                     }
 
@@ -246,30 +246,12 @@ namespace KWServer.Server
 
                     Debug.LogWarning("Server: " + queued.request.method + " " + queued.request.endpoint + " (" + queued.group + ") "
                         + queued.status + ": " + error["code"] + " " + error["message"]);
-                    Answer(queued.errorCallback, error);
+                    queued.errorCallback?.Invoke(error);
                 }
             }
             finally
             {
                 m_queueRunning = false;
-            }
-        }
-
-        // A callback that throws is logged, so that the requests after it still go out.
-        private static void Answer<T>(Action<T> callback, T answer)
-        {
-            if (callback == null)
-            {
-                return;
-            }
-
-            try
-            {
-                callback(answer);
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
             }
         }
 
