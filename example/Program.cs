@@ -11,9 +11,11 @@
  *   press <name>     the button of that name, as the event system delivers a click (or an
  *                    on-screen GUI button with that text, such as an ad's "Close")
  *   wait <seconds>   lets the game run for that long
+ *   net off|on       the device loses or gets back its internet connection
+ *   pause <seconds>  the app goes to the background for that long and comes back
  *   quit
  *
- * After aim, tap and press the game runs on for half a second.
+ * After aim, tap, press and pause the game runs on for half a second.
  */
 using System;
 using System.Collections.Generic;
@@ -110,10 +112,17 @@ namespace Example
                 case "wait" when hasNumber:
                     Run(number);
                     break;
+                case "net" when words.Length > 1 && (words[1] == "on" || words[1] == "off"):
+                    Host.InternetReachable = words[1] == "on";
+                    break;
+                case "pause" when hasNumber:
+                    Host.Background(number);
+                    Run(SETTLE_TIME);
+                    break;
                 case "quit":
                     return false;
                 default:
-                    Console.WriteLine("[start] commands: aim <pixels>, tap, press <name>, wait <seconds>, quit");
+                    Console.WriteLine("[start] commands: aim <pixels>, tap, press <name>, wait <seconds>, net off|on, pause <seconds>, quit");
                     break;
             }
             return true;

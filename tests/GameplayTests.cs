@@ -331,6 +331,7 @@ public class GameplayTests : TestGame
         Assert.Equal("cosmetic_fire", ProjectCosmetics.Instance.GetEquippedCosmetic().clientID);
         Assert.Equal(60, GemManager.Instance.gems);
         GunManNewUnlock unlockGunman = UnityEngine.Object.FindObjectOfType<GunManNewUnlock>();
+        Assert.Equal("Fire", UnityEngine.Object.FindObjectOfType<PopUpEffectUnlock>().transform.Find("CosmeticName").GetComponent<Text>().text);
         Assert.True(Host.RunUntil(() => GemManager.Instance.gems == 10, 5f));
         Assert.False(unlockGunman.GetComponentInChildren<Rigidbody>().isKinematic);
         Assert.True(Host.RunUntil(() => closed, 5f));

@@ -1,8 +1,8 @@
 /*
  * The services through the booted game and the server stand-in: cross promotion (the ambient ad on
- * the start screen, the boot interstitial and its close countdown), the GDPR popup and
- * the consent on the server, the rating popup after a level, the force-connection popup offline,
- * the debug menu's pages and the assert dialog.
+ * the start screen, the boot interstitial and its close countdown), the GDPR popup and the consent
+ * on the server, a pause handed to the ads and GDPR, the rating popup after a level, the
+ * force-connection popup offline, the debug menu's pages and the assert dialog.
  */
 using System;
 using System.Collections.Generic;
@@ -15,6 +15,7 @@ using GameServer;
 using IxnoZo.DebugMenu;
 using KWCrossPromotion.CrossPromotion;
 using KWCrossPromotion.UI;
+using KWGDPR.GDPR;
 using KWGDPR.UI;
 using KWServer.Requests;
 using KWRating.UI;
@@ -152,6 +153,21 @@ public class ServicesTests : TestGame
         Restart();
         Assert.Null(UnityEngine.Object.FindObjectOfType<PopUpGDPR>());
         Assert.True(Host.RunUntil(() => status("1") == "consented", 10f));
+    }
+
+    [Fact]
+    public void APauseReachesTheAdSdkAndOnReturnGdprReadsTheDevicesTrackingAgain()
+    {
+        Boot();
+        // The tracking saved as off is found on by the advertising id asked for on return.
+        Umbrella.Instance.Core.SetBool("agreed_", false, GDPRManager.DEVICE_CONSENT);
+        Host.Pause(true);
+        Host.Pause(false);
+        Host.Frame();
+
+        Assert.Contains("IronSource: onApplicationPause True", m_log.ToString());
+        Assert.Contains("IronSource: onApplicationPause False", m_log.ToString());
+        Assert.True(Umbrella.Instance.Core.GetBool("agreed_", false, GDPRManager.DEVICE_CONSENT));
     }
 
     [Theory]

@@ -57,6 +57,8 @@ namespace DradaVia
 
         public NetworkSettingsManager NetworkSettings { get; private set; }
 
+        private GDPRManager m_gdprManager;
+
         private partial void BootServices()
         {
             CrossPromotionManager crossPromotionManager = new CrossPromotionManager();
@@ -66,14 +68,14 @@ namespace DradaVia
             CrossPromotion = new CrossPromotionAccess(crossPromotionDisplay);
 
             AdsManager adsManager = GetComponentInChildren<AdsManager>();
-            GDPRManager gdprManager = new GDPRManager();
-            gdprManager.SetAdsManager(adsManager);
+            m_gdprManager = new GDPRManager();
+            m_gdprManager.SetAdsManager(adsManager);
             adsManager.SetCrossPromotionDisplay(crossPromotionDisplay);
-            adsManager.SetGDPRManager(gdprManager);
-            gdprManager.Initialise(GetComponentInChildren<GDPRInterface>());
+            adsManager.SetGDPRManager(m_gdprManager);
+            m_gdprManager.Initialise(GetComponentInChildren<GDPRInterface>());
             if (Server.GetGDPRConsentRecord() != null)
             {
-                gdprManager.SetConsentRecord(Server.GetGDPRConsentRecord());
+                m_gdprManager.SetConsentRecord(Server.GetGDPRConsentRecord());
             }
 
             RatingsManager ratingsManager = new RatingsManager();

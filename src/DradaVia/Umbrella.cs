@@ -325,6 +325,9 @@ namespace DradaVia
         private void OnApplicationPause(bool paused)
         {
             Core.GetUseStats().OnApplicationPause(paused);
+            // The ads and GDPR are booted after the server has answered: a pause can come before.
+            m_adsManager?.DoOnApplicationPause(paused);
+            m_gdprManager?.DoOnApplicationPause(paused);
             if (paused)
             {
                 Core.SaveBucketData();

@@ -68,6 +68,7 @@ public class IronSource
 
     public void onApplicationPause(bool isPaused)
     {
+        Debug.Log("IronSource: onApplicationPause " + isPaused);
         m_paused = isPaused;
     }
 

@@ -159,6 +159,15 @@ namespace UnityEngine
             Engine.SendToRunning("OnApplicationPause", paused);
         }
 
+        // The app stays in the background for that long: paused, the device's clock moves on with
+        // no frames run (as in Unity, the frames' clocks do not), then it comes back.
+        public static void Background(float seconds)
+        {
+            Pause(true);
+            Time.s_background += seconds;
+            Pause(false);
+        }
+
         // URLs whose host starts with hostPrefix ("cdn.example") are sent to baseUrl instead.
         public static void RedirectHost(string hostPrefix, string baseUrl)
         {

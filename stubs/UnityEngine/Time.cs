@@ -13,6 +13,8 @@ namespace UnityEngine
         // Summed in double, so that 15 frames of 1/30 s make 0.5 s.
         static double s_time;
         static double s_unscaledTime;
+        // The time the app spent in the background, where no frames run.
+        internal static double s_background;
 
         public static float time { get { return (float)s_time; } }
         public static float unscaledTime { get { return (float)s_unscaledTime; } }
@@ -21,8 +23,8 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
         public static float fixedDeltaTime { get { return 0.02f; } }
 
-        // The device's clock is the host's: frames are the only time that passes.
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
+        // The device's clock is the host's: the frames' time and the time spent in the background.
+        public static float realtimeSinceStartup { get { return (float)(s_unscaledTime + s_background); } }
         public static float timeSinceLevelLoad { get { return (float)(s_time - s_levelLoadTime); } }
 
         public static float timeScale
@@ -56,6 +58,7 @@ namespace UnityEngine
             s_time = 0;
             deltaTime = 0f;
             s_unscaledTime = 0;
+            s_background = 0;
             unscaledDeltaTime = 0f;
             frameCount = 0;
         }
