@@ -88,6 +88,18 @@ public class ServicesTests : TestGame
 
         Assert.True(Host.Click(ambient.gameObject));
         Assert.Contains("OpenURL: https://store.example/other-game", m_log.ToString());
+
+        // One started offline shows nothing; enabled again online, it plays.
+        Host.InternetReachable = false;
+        Assert.True(Umbrella.Instance.CrossPromotion.TryShowCrossPromotionAmbient(startScreen.transform));
+        ambient = startScreen.GetComponentsInChildren<CrossPromotionAmbient>().Last();
+        image = ambient.GetComponentInChildren<RawImage>(true);
+        Host.Run(1f);
+        Assert.False(image.gameObject.activeInHierarchy);
+        Host.InternetReachable = true;
+        ambient.gameObject.SetActive(false);
+        ambient.gameObject.SetActive(true);
+        Assert.True(Host.RunUntil(() => image.texture != null && image.gameObject.activeInHierarchy, 5f));
     }
 
     [Fact]
@@ -100,6 +112,7 @@ public class ServicesTests : TestGame
         Restart();
         CrossPromotionInterstitialPopup popup = UnityEngine.Object.FindObjectOfType<CrossPromotionInterstitialPopup>();
         Assert.NotNull(popup);
+        Assert.Contains("ellavio_intersitial_displayed name=Other Game (boot) location=boot", m_log.ToString());
         RawImage image = popup.GetComponentInChildren<RawImage>(true);
         Assert.True(Host.RunUntil(() => image.texture != null && image.gameObject.activeInHierarchy, 5f));
 
@@ -113,7 +126,7 @@ public class ServicesTests : TestGame
     }
 
     [Fact]
-    public void DailyResetStartsTheLocationsAdsOverOnANewDay()
+    public void TheLocationsAdsStartOverOnANewDayAndWhenTheirListChanges()
     {
         Boot();
         var core = Umbrella.Instance.Core;
@@ -127,6 +140,23 @@ public class ServicesTests : TestGame
         location.Init();
         Assert.Equal(0, location.Index);
         Assert.Same(first, location.GetAd());
+
+        // A changed list of ads starts over too, on the same day.
+        core.SetInt("CrossPromotionLocIndex", 1, "Daily");
+        location.AddAd(new CrossPromotionAd { name = "third" });
+        location.Init();
+        Assert.Equal(0, location.Index);
+    }
+
+    [Fact]
+    public void ACrossPromotionWithNoAdToPlayCallsOnlyItsErrorCallback()
+    {
+        Host.Reset(m_save);
+        bool played = false;
+        bool failed = false;
+        new GameObject("CrossPromotion").AddComponent<KWCrossPromotion.UI.CrossPromotion>().PlayAd(() => played = true, () => failed = true);
+        Assert.False(played);
+        Assert.True(failed);
     }
 
     [Fact]

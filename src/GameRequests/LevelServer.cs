@@ -53,6 +53,7 @@ namespace GameRequests
 
 		public void GetLevelsFailedCallback(Hashtable error)
 		{
+			m_delegate.GetLevelsFail(error);
 		}
 
 

@@ -65,11 +65,11 @@ namespace DradaVia.Network
             bool isAirplaneMode;
 
             // Get Activity
-            AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
+            using AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            using AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
 
             // Get App Context
-            AndroidJavaObject context = activity.Call<AndroidJavaObject>("getApplicationContext");
+            using AndroidJavaObject context = activity.Call<AndroidJavaObject>("getApplicationContext");
 
             // Get Function
             string functionResult = GetLocationClass().CallStatic<string>(AIRPLANE_MODE_FUNCTION, context);

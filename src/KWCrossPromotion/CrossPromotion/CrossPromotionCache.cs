@@ -82,8 +82,7 @@ namespace KWCrossPromotion.CrossPromotion
 		{
             if (!string.IsNullOrEmpty(url) && !IsVideoCached(url, true))
             {
-                string[] parts = url.Split('.');
-                string format = parts[parts.Length - 1];
+                string format = Path.GetExtension(url.Split('?')[0]).TrimStart('.');
                 MonoSingleton<CoroutineHelper>.Instance.StartCoroutine(DownloadVideo(url, format));
             }
 		}
@@ -119,6 +118,7 @@ namespace KWCrossPromotion.CrossPromotion
 					}
 				}
 				
+				www.Dispose();
 				m_downloadingVideos.Remove(url);
 			}
 		}

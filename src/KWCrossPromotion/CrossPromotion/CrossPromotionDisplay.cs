@@ -92,13 +92,13 @@ namespace KWCrossPromotion.CrossPromotion
 
 		#region Interstitial Related.
 
-        public void ShowCrossPromotionInterstitial(Action onFinish, string analitycsLocation)
+        public void ShowCrossPromotionInterstitial(Action onFinish, string analitycsLocation, string location = null)
 		{
 			if ( m_delegate != null && m_delegate.GetPrefabCrossPromotionInterstitial() != null )
 			{
 				CrossPromotionLocation locationSettings = null;
 
-                locationSettings = m_crossPromotionManager.GetLocationSettings(m_crossPromotionInterstitialLocation);
+                locationSettings = m_crossPromotionManager.GetLocationSettings(location ?? m_crossPromotionInterstitialLocation);
 
 				var controller = PopUpBase.ShowPopup<CrossPromotionInterstitialPopup>(m_delegate.GetPrefabCrossPromotionInterstitial(), onFinish);
 				
@@ -140,7 +140,7 @@ namespace KWCrossPromotion.CrossPromotion
 		{
 			CrossPromotionLocation inters = m_crossPromotionManager.GetLocationSettings(m_crossPromotionInterstitialLocation);
 
-			long coolDown = inters.GetIntParam(CrossPromotionLocation.EXTRAPARAM_COOLDOWN);
+			long coolDown = inters != null ? inters.GetIntParam(CrossPromotionLocation.EXTRAPARAM_COOLDOWN) : 0;
 
 			var core = DradaVia.Umbrella.Instance.Core;
 			var lastShownTimestamp = core.GetLong("interstitial_shown_timestamp", 0);
@@ -177,7 +177,7 @@ namespace KWCrossPromotion.CrossPromotion
 
 						if ( canShow)
 						{
-							ShowCrossPromotionInterstitial(onFinish, "boot" );
+							ShowCrossPromotionInterstitial(onFinish, "boot", m_crossPromotionBootInterstitialLocation);
 							return true;
 						}
 					}

@@ -190,7 +190,7 @@ namespace KWCrossPromotion.CrossPromotion
 		{
 			string cachedHash = DradaVia.Umbrella.Instance.Core.GetString("CrossPromotionLocHash", null, m_name);
 			
-			string adsJson = JsonUtility.ToJson(m_ads);
+			string adsJson = string.Join(",", m_ads.ConvertAll(ad => JsonUtility.ToJson(ad)));
 			
 			string hash = Encryption.CalculateMD5Hash(adsJson);
 			

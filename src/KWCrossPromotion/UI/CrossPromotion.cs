@@ -117,11 +117,6 @@ namespace KWCrossPromotion.UI
                     Destroy(gameObject);
                 }
 
-                if (videoPlayedCallback != null)
-                {
-                    videoPlayedCallback();
-                }
-
                 if (videoErrorCallback != null)
                 {
                     videoErrorCallback();
@@ -350,7 +345,10 @@ namespace KWCrossPromotion.UI
                 }
                 else
                 {
-                    m_audioSource = gameObject.AddComponent<AudioSource>();
+                    if (m_audioSource == null)
+                    {
+                        m_audioSource = gameObject.AddComponent<AudioSource>();
+                    }
                     m_audioSource.playOnAwake = false;
                     m_videoPlayer.audioOutputMode = VideoAudioOutputMode.AudioSource;
                     m_videoPlayer.EnableAudioTrack(0, true);

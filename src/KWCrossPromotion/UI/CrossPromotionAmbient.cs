@@ -66,7 +66,7 @@ namespace KWCrossPromotion.UI
                 m_crossPromoLocation.CanShow_BootsBetween() &&
                 m_crossPromoLocation.CanShow_TimeBefore())
             {
-                if (newCrossPromotion)
+                if (newCrossPromotion || !m_crossPromotion.HasVideosToShow())
                 {
                     m_crossPromotion.Initialize(m_crossPromoLocation, m_visualDependencies);
                     m_visualDependencies = null;

@@ -24,6 +24,7 @@ namespace KWCrossPromotion.UI
         private float m_closeButtonTimer;
         private string m_locationName;
         private string m_analyticsLocation = string.Empty;
+        private bool m_adPlayed;
 
         private void Start()
         {
@@ -33,6 +34,7 @@ namespace KWCrossPromotion.UI
             }
             else
             {
+                m_adPlayed = true;
                 m_crossPromotion.PlayAd(null, Close, false);
                 SendEllavioInterstialEvent("ellavio_intersitial_displayed");
             }
@@ -106,8 +108,11 @@ namespace KWCrossPromotion.UI
         protected override void OnDestroy()
         {
             base.OnDestroy();
-            AdEvents.SendCrossPromotionAdShownEvent(m_locationName);
-            AdEvents.SendAdShownEvent(m_locationName);
+            if (m_adPlayed)
+            {
+                AdEvents.SendCrossPromotionAdShownEvent(m_locationName);
+                AdEvents.SendAdShownEvent(m_locationName);
+            }
         }
 
         public void PressedX()
