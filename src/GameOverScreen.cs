@@ -137,6 +137,7 @@ public class GameOverScreen : UI.Screen
 		} 
 		else 
 		{
+			float timerSpeed = m_OLCTimer.GetAnimator().speed;
 			m_OLCTimer.GetAnimator().speed = 0;
 		   
 			Umbrella.Instance.Ads.ShowRewardAd("reward_one_last_chance", (AdsManager.VideoResult result) => {
@@ -153,7 +154,7 @@ public class GameOverScreen : UI.Screen
 			   }
 			   else
 			   {
-				   m_OLCTimer.GetAnimator().speed = 1;
+				   m_OLCTimer.GetAnimator().speed = timerSpeed;
 			   }
 			});
 		}

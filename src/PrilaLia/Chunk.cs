@@ -48,12 +48,12 @@ namespace PrilaLia
                 Gizmos.color = Color.green;
                 // Origin
                 Gizmos.DrawLine(this.transform.position - m_helperLinesOffset, this.transform.position + m_helperLinesOffset);
-                Gizmos.DrawWireSphere(Vector3.zero, 1.0f);
+                Gizmos.DrawWireSphere(this.transform.position, 1.0f);
 
                 Gizmos.color = Color.yellow;
                 // Next level
-                Gizmos.DrawLine(m_endPoint - m_helperLinesOffset, m_endPoint + m_helperLinesOffset);
-                Gizmos.DrawWireSphere(m_endPoint, 1.0f);
+                Gizmos.DrawLine(this.transform.position + m_endPoint - m_helperLinesOffset, this.transform.position + m_endPoint + m_helperLinesOffset);
+                Gizmos.DrawWireSphere(this.transform.position + m_endPoint, 1.0f);
 
                 Gizmos.color = Color.red;
                 Gizmos.DrawLine(new Vector3(0.0f, 25.5f, 0.0f), new Vector3(100.0f, 25.5f, 0.0f));

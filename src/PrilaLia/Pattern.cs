@@ -69,7 +69,10 @@ namespace PrilaLia
         /// </summary>
         public void StopPattern()
         {
-            m_movements[m_current].Stop( false );
+            if ( m_current >= 0 )
+            {
+                m_movements[m_current].Stop( false );
+            }
         }
         #endregion
 

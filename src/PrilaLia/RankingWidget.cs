@@ -20,6 +20,7 @@ namespace PrilaLia
         void Start()
         {
             var players = Ranking.RankedPlayers;
+            players.Sort(Ranking.Instance.Compare);
             for (int i = 0; i < players.Count; ++i)
             {
                 var player = players[i];
