@@ -217,10 +217,10 @@ public class ProjectCosmetics : MonoSingleton<ProjectCosmetics>
         }
 
         //Check subscription is active - add VIP cosmetic to the end of the list
-        if(HasSubscription())
+        if(HasSubscription() && m_vipUnlock != null && !cosmetics.Contains(m_vipUnlock))
         {
-            // Appended after the filtered entries whenever the market reports a subscription,
-            // whatever the filter.
+            // Appended after the filtered entries when the market reports a subscription and the
+            // VIP asset is not already in the list (the sort or the unlock inserts it at 1).
             cosmetics.Add(m_vipUnlock);
         }
 
@@ -237,11 +237,11 @@ public class ProjectCosmetics : MonoSingleton<ProjectCosmetics>
         index--;
 
         // Wraps to the end: with 3 owned and index 0 equipped, -1 becomes 2. An index of -1 from
-        // IndexOf becomes -2 and wraps the same way. The wrap target comes from the manager's
-        // saved count, not from the filtered list's length.
+        // IndexOf becomes -2 and wraps the same way. The wrap target is the filtered list's last
+        // entry, as saved IDs that the settings no longer name are not in that list.
         if (index < 0)
         {
-            index = numberOfCosmeticsUnlocked - 1;
+            index = GetAllCosmeticsInGame(true).Count - 1;
         }
 
         string nextClientID = ClientIDFromUnlockedIndex(index, true);

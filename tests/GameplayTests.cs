@@ -343,6 +343,14 @@ public class GameplayTests : TestGame
         Assert.Equal("cosmetic_default", ProjectCosmetics.Instance.GetEquippedCosmetic().clientID);
         ProjectCosmetics.Instance.CycleBackwardThroughCosmetics();
         Assert.Equal("cosmetic_fire", ProjectCosmetics.Instance.GetEquippedCosmetic().clientID);
+
+        // A saved unlock that the settings no longer name is left out of the swap.
+        Umbrella.Instance.Core.SetList("UNLOCKED_ITEMS", new List<string> { "cosmetic_default", "cosmetic_fire", "cosmetic_retired" });
+        Umbrella.Instance.Core.SaveBucketData();
+        StartGame();
+        ProjectCosmetics.Instance.CycleBackwardThroughCosmetics();
+        ProjectCosmetics.Instance.CycleBackwardThroughCosmetics();
+        Assert.Equal("cosmetic_fire", ProjectCosmetics.Instance.GetEquippedCosmetic().clientID);
     }
 
     [Fact]
@@ -355,6 +363,15 @@ public class GameplayTests : TestGame
         Host.Run(1f);
         Assert.Equal("cosmetic_vip", ProjectCosmetics.Instance.GetEquippedCosmetic().clientID);
         Assert.Equal(1, Player().GetComponentInChildren<VIPCosmetic>().transform.childCount);
+
+        // The swap goes through each owned cosmetic once, VIP included, and back to the first.
+        ProjectCosmetics.Instance.DebugUnlockAllCosmetics();
+        Assert.Equal("cosmetic_gold", ProjectCosmetics.Instance.GetEquippedCosmetic().clientID);
+        for (int i = 0; i < 5; i++)
+        {
+            ProjectCosmetics.Instance.CycleBackwardThroughCosmetics();
+        }
+        Assert.Equal("cosmetic_gold", ProjectCosmetics.Instance.GetEquippedCosmetic().clientID);
 
         // A lapse took only its ownership away; renewed, the subscription is known at the next start.
         Umbrella.Instance.Core.SetList("UNLOCKED_ITEMS", new List<string> { "cosmetic_default" });

@@ -5,11 +5,14 @@
  * purchase, and JniSdk's object helpers.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DradaVia;
+using DradaVia.UI;
 using FensaTec.Ads;
 using KWCrossPromotion.UI;
+using KWServer.Requests;
 using RaldaTix.Events;
 using RaldaTix.Market;
 using RaldaTix.UI;
@@ -127,6 +130,16 @@ public class MarketTests : TestGame
         Assert.True(Host.Click(popup.GetComponentsInChildren<Button>().First(b => b.name == "BuyButton").gameObject));
         Host.Run(1f);
         Assert.True(popup != null && popup.gameObject.activeInHierarchy);
+
+        // An offer can be shown while no other popup is open, and not over one.
+        SpecialOfferManager offers = new SpecialOfferManager();
+        offers.SetSpecialOffers(new List<ProductSpecialOffer> { new ProductSpecialOffer { objectID = "offer_any", repeatCount = -1, triggers = new[] { new ProductSpecialOffer.Trigger { conditionType = "boot_count", value = 0 } } } });
+        Assert.False(offers.CanShowSpecialOfferAtLocation("home"));
+        foreach (PopUpBase open in UnityEngine.Object.FindObjectsOfType<PopUpBase>())
+        {
+            open.Close();
+        }
+        Assert.True(offers.CanShowSpecialOfferAtLocation("home"));
     }
 
     [Fact]
@@ -146,6 +159,7 @@ public class MarketTests : TestGame
         Host.PressGuiButton("Close");
         Assert.True(Host.RunUntil(() => result != null, 10f));
         Assert.Equal(AdsManager.VideoResult.Skipped, result);
+        Assert.False(Ads().AdStarted);
     }
 
     [Fact]

@@ -779,6 +779,7 @@ namespace FensaTec.Ads
             }
             else
             {
+                OnAdFinished();
                 m_rewardAdClosed = true;
                 m_skippedWaitCoroutine = WaitRewardAdSkipped();
                 MonoSingleton<CoroutineHelper>.Instance.StartCoroutine(m_skippedWaitCoroutine);

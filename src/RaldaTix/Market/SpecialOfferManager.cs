@@ -82,7 +82,7 @@ namespace RaldaTix.Market
 
 		public bool CanShowSpecialOfferAtLocation(string location)
 		{
-			if (PopUpBase.IsTherePopupActive() == true)
+			if (PopUpBase.IsTherePopupActive() == false)
 			{
 				ProductSpecialOffer specialOffer = FindValidSpecialOfferAtLocation(location);
 				if (specialOffer != null)
