@@ -230,7 +230,6 @@ public class ProjectCosmetics : MonoSingleton<ProjectCosmetics>
 
     public void CycleBackwardThroughCosmetics()
     {
-        int numberOfCosmeticsUnlocked = m_cosmeticManager.NumberOfCosmeticsUnlocked();
         int index = GetIndexBasedOnCurrentUnlock(true);
 
         //Decrease
