@@ -1,5 +1,5 @@
 /*
- * The engine stand-in: a first-commit component in a GameObject tree driven by frames.
+ * The engine stand-in: a game component in a GameObject tree driven by frames.
  */
 using System;
 using System.Collections;
