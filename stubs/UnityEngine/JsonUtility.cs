@@ -53,7 +53,7 @@ namespace UnityEngine
             return JsonConvert.DeserializeObject(json, type, s_settings);
         }
 
-        // The fields that Unity's serializer writes, as FieldCopy (Instantiate) also copies them.
+        // The fields that Unity's serializer writes, as Cloner.CopyFields (Instantiate) also copies them.
         internal static bool IsSerializedField(FieldInfo field)
         {
             if (field.IsStatic || field.IsInitOnly || field.IsLiteral || field.IsDefined(typeof(NonSerializedAttribute), false))
