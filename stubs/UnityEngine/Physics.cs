@@ -80,7 +80,7 @@ namespace UnityEngine
         // (scaled by 1 / deltaTime at the step) for Impulse/VelocityChange.
         Vector3 ToAcceleration(Vector3 v, ForceMode mode)
         {
-            float dt = Time.deltaTime > 0f ? Time.deltaTime : 1f / 30f;
+            float dt = Time.deltaTime > 0f ? Time.deltaTime : Host.FRAME_TIME;
             switch (mode)
             {
                 case ForceMode.Impulse:
