@@ -51,7 +51,7 @@ namespace DradaVia.Network
         /// <summary>
         /// Creates the Java class wrapper on first use and reuses it on later calls.
         /// </summary>
-        private AndroidJavaClass GetLocationClass()
+        private AndroidJavaClass GetNetworkSettingsClass()
         {
             if (m_androidNetworkSettingsClass == null)
             {
@@ -72,7 +72,7 @@ namespace DradaVia.Network
             using AndroidJavaObject context = activity.Call<AndroidJavaObject>("getApplicationContext");
 
             // Get Function
-            string functionResult = GetLocationClass().CallStatic<string>(AIRPLANE_MODE_FUNCTION, context);
+            string functionResult = GetNetworkSettingsClass().CallStatic<string>(AIRPLANE_MODE_FUNCTION, context);
             // An exact match returns true at once. Otherwise reachability decides, so a
             // non-matching plugin answer can still yield true when there is no network.
             if (functionResult == NETWORK_STATUS_AIRPLANE_MODE_TRUE)
