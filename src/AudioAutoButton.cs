@@ -13,8 +13,8 @@ public class AudioAutoButton : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = EventSystem.current.currentSelectedGameObject;
-		if (!(gameObject != null) || !(gameObject.GetComponent(typeof(Selectable)) != null) || gameObject.CompareTag(DONT_TRIGGER_AUTO_SOUND_TAG))
+		GameObject selectedObject = EventSystem.current.currentSelectedGameObject;
+		if (!(selectedObject != null) || !(selectedObject.GetComponent(typeof(Selectable)) != null) || selectedObject.CompareTag(DONT_TRIGGER_AUTO_SOUND_TAG))
 		{
 			return;
 		}
