@@ -14,7 +14,7 @@ public static class UtilHelper
             while (n > 1)
             {
                 n--;
-                int k = (int)UnityEngine.Random.Range(0, n + 1);
+                int k = UnityEngine.Random.Range(0, n + 1);
                 T value = list[k];
                 list[k] = list[n];
                 list[n] = value;
