@@ -93,8 +93,7 @@ namespace IxnoZo.DebugMenu
                 m_deltaTime += (Time.unscaledDeltaTime - m_deltaTime) * 0.1f;
                 float msec = m_deltaTime * 1000f;
                 float fps = 1f / m_deltaTime;
-                string text = string.Format("{0:0.0} ms ({1:0.} fps)", msec, fps);
-                m_fpsText.text = text;
+                m_fpsText.text = string.Format("{0:0.0} ms ({1:0.} fps)", msec, fps);
             }
         }
 
