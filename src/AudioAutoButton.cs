@@ -9,12 +9,12 @@ public class AudioAutoButton : MonoBehaviour
 
 	private void LateUpdate()
 	{
-		if (!Umbrella.Instance.Audio.SFXEnabled || !(Umbrella.Instance.Audio.AudioSoundList.AutoButton != null) || !Input.GetMouseButtonDown(0))
+		if (!Umbrella.Instance.Audio.SFXEnabled || Umbrella.Instance.Audio.AudioSoundList.AutoButton == null || !Input.GetMouseButtonDown(0))
 		{
 			return;
 		}
 		GameObject selectedObject = EventSystem.current.currentSelectedGameObject;
-		if (!(selectedObject != null) || !(selectedObject.GetComponent(typeof(Selectable)) != null) || selectedObject.CompareTag(DONT_TRIGGER_AUTO_SOUND_TAG))
+		if (selectedObject == null || selectedObject.GetComponent<Selectable>() == null || selectedObject.CompareTag(DONT_TRIGGER_AUTO_SOUND_TAG))
 		{
 			return;
 		}
