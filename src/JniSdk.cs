@@ -64,9 +64,9 @@ public class JniSdk
 		}
 	}
 
-	public static  bool isVideoReady(string pamam1){
+	public static  bool isVideoReady(string param){
 		try {
-			object[] sendData = new object[1]{ pamam1 };
+			object[] sendData = new object[1]{ param };
 			// Returns the Java side's answer; any failure, including a missing class off Android,
 			// falls through to false.
 			return getAndroidJavaClass().CallStatic<bool>("isVideoReady", sendData);
@@ -187,13 +187,13 @@ public class JniSdk
 	/// </summary>
 	/// <param name="path">Path.</param>
 	/// <param name="value">Value.</param>
-	public static void ModifyUILabelText (Transform tranform2,string path,string value){
+	public static void ModifyUILabelText (Transform root,string path,string value){
 		try {
-			if (tranform2 == null) {
+			if (root == null) {
 				return;
 			}
-			// Find resolves a slash-separated path among the descendants of tranform2.
-			Transform transform = tranform2.Find (path);
+			// Find resolves a slash-separated path among the descendants of root.
+			Transform transform = root.Find (path);
 			if (transform != null) {
 				Log(new object[] {"tranform  found path: ",path,", value is:", value});
 				// Only a UI Text on that exact object is changed; a missing object or component is
@@ -205,7 +205,7 @@ public class JniSdk
 					Log (new object[] {"transform.gameObject.GetComponent<UILabel> is null   path: ",path,", value is:", value});
 				}
 			} else {
-				Log (new object[] {"ModifyUILabelText not found",tranform2.name,", path",path,", value is:", value});
+				Log (new object[] {"ModifyUILabelText not found",root.name,", path",path,", value is:", value});
 			}
 		} catch (Exception E) {
 			Log (new object[] {"!!!!error, path",path,", value is:", value, ", msg:" + E.Message});
@@ -215,13 +215,13 @@ public class JniSdk
 	/// <summary>
 	/// 隐藏对象上路径的对象
 	/// </summary>
-	/// <param name="tranforms">Tranforms.</param>
+	/// <param name="root">Root.</param>
 	/// <param name="path">Path.</param>
-	public static void HideObj(Transform tranforms,string path){
-		// Does nothing when the path matches nothing; tranforms must not be null.
-		Transform tranform = tranforms.Find (path);
-		if (tranform != null) {
-			tranform.gameObject.SetActive (false);
+	public static void HideObj(Transform root,string path){
+		// Does nothing when the path matches nothing; root must not be null.
+		Transform target = root.Find (path);
+		if (target != null) {
+			target.gameObject.SetActive (false);
 		}
 	}
 	/// <summary>
