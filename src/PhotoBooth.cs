@@ -45,8 +45,8 @@ public class PhotoBooth : MonoBehaviour
         m_texturePool += 1;
 
         m_camera.targetTexture = picture;
-        PhotoModel role = m_model[world % m_model.Length];
-        PhotoModel model = Instantiate(role, m_modelContainer);
+        PhotoModel prefab = m_model[world % m_model.Length];
+        PhotoModel model = Instantiate(prefab, m_modelContainer);
         model.SetHat(world);
 
         m_camera.gameObject.SetActive(true);
