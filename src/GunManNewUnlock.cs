@@ -20,7 +20,7 @@ public class GunManNewUnlock : MonoBehaviour
 
     void ShowNewCosmetic()
     {
-        GameObject _vfx = Instantiate(m_vfx, m_hitLocation.position, Quaternion.identity, m_hips);
+        Instantiate(m_vfx, m_hitLocation.position, Quaternion.identity, m_hips);
 
         for(int i = 0; i < m_ragdollRB.Length; ++i)
         {
