@@ -56,7 +56,7 @@ namespace FensaTec.Ads
                             // The cast to long truncates, so a cooldown of 45 with multiplier 1.5
                             // gives 67.5, stored as 67. Players who have not answered yet keep the
                             // plain cooldown.
-                            cooldown = (long)((double)cooldown * (double)gameSettings.gdpr.interstitialGlobalCoolDownNoConsentMultiplier);
+                            cooldown = (long)((double)cooldown * gameSettings.gdpr.interstitialGlobalCoolDownNoConsentMultiplier);
                         }
                     }
                 }

@@ -104,7 +104,7 @@ namespace RaldaTix.Market
 					if (specialOffer != null)
 					{				
                         Texture2D texture = string.IsNullOrEmpty(specialOffer.imageURL) == false && m_specialOfferTextures.ContainsKey(specialOffer.objectID) ? m_specialOfferTextures[specialOffer.objectID] : null;
-						SpecialOfferPopup popup = PopUpBase.ShowPopup<SpecialOfferPopup>(m_delegate.GetSpecialOfferPrefab(), PopupClosed) as SpecialOfferPopup;
+						SpecialOfferPopup popup = PopUpBase.ShowPopup<SpecialOfferPopup>(m_delegate.GetSpecialOfferPrefab(), PopupClosed);
                         popup.Initialise(specialOffer, texture);
 
 						return true;
