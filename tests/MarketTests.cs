@@ -1,8 +1,8 @@
 /*
  * The market and the ads through the booted game, the server stand-in and the SDK stand-ins: the
  * no-ads purchase (unpaid, then on a store account that pays), the VIP subscription, the special
- * offer at home, reward ads, interstitials and the banner; then the first commit's slip in a second
- * purchase, and JniSdk's object helpers.
+ * offer at home, reward ads, interstitials and the banner; then a second purchase started while one
+ * is in progress, and JniSdk's object helpers.
  */
 using System;
 using System.Collections.Generic;
