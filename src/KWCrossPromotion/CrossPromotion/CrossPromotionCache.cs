@@ -57,8 +57,8 @@ namespace KWCrossPromotion.CrossPromotion
 		
 		private void CalculateExpireDate()
 		{
-			MelneZo.GameSettings.GameSettings m_gameSettings = DradaVia.Umbrella.Instance.GameSettings.GetGameSettings();
-			MelneZo.GameSettings.GameSettings.CrossPromotionSettings crossPromotionSettings = m_gameSettings.crossPromotionSettings;
+			MelneZo.GameSettings.GameSettings gameSettings = DradaVia.Umbrella.Instance.GameSettings.GetGameSettings();
+			MelneZo.GameSettings.GameSettings.CrossPromotionSettings crossPromotionSettings = gameSettings.crossPromotionSettings;
 			
 			m_expireTimeSeconds = (long) (crossPromotionSettings.videoCacheExpireTime / 1000L);
 			

@@ -164,11 +164,11 @@ namespace KWCrossPromotion.CrossPromotion
 				bool hasInternet = (UnityEngine.Application.internetReachability != NetworkReachability.NotReachable);
 				bool hasNoAds = false;
 				hasNoAds = DradaVia.Umbrella.Instance.Market.HasPurchasedNoAds();
-				bool noAdsDation = gameSettings.crossPromotionSettings.noAdsGivesBootAds;
+				bool noAdsGivesBootAds = gameSettings.crossPromotionSettings.noAdsGivesBootAds;
 
 				if (!m_bootCrossPromoInterstititalRequested)
 				{
-					if(hasInternet && (((!hasNoAds || noAdsDation))))
+					if(hasInternet && (!hasNoAds || noAdsGivesBootAds))
 					{
 						CrossPromotionLocation locationSettings = m_crossPromotionManager.GetLocationSettings(m_crossPromotionBootInterstitialLocation);
 						var canShow = locationSettings != null && locationSettings.CanShow_BootsBetween();

@@ -98,11 +98,11 @@ namespace KWCrossPromotion.UI
         {
             string adName = m_crossPromotion.GetCurrentAdAnalyticName();
 
-            List<AnalyticsHandler.Param> prams = new List<AnalyticsHandler.Param>();
-            prams.Add(new AnalyticsHandler.Param("name", adName));
-            prams.Add(new AnalyticsHandler.Param("location", m_analyticsLocation));
+            List<AnalyticsHandler.Param> paramList = new List<AnalyticsHandler.Param>();
+            paramList.Add(new AnalyticsHandler.Param("name", adName));
+            paramList.Add(new AnalyticsHandler.Param("location", m_analyticsLocation));
 
-            Umbrella.Instance.Analytics.SendEvent(eventName, prams.ToArray());
+            Umbrella.Instance.Analytics.SendEvent(eventName, paramList.ToArray());
         }
 
         protected override void OnDestroy()
