@@ -165,8 +165,8 @@ namespace KWGDPR.GDPR
 
         private void HandleGameSettingsUpdated()
         {
-            long timeNow = DradaVia.Umbrella.Instance.Core.GetLong("time_agreed_", 0, DEVICE_CONSENT);
-            m_server.UpdateGDPRAgreed(DEVICE_CONSENT, m_trackingEnabled, timeNow);
+            long timeAgreed = DradaVia.Umbrella.Instance.Core.GetLong("time_agreed_", 0, DEVICE_CONSENT);
+            m_server.UpdateGDPRAgreed(DEVICE_CONSENT, m_trackingEnabled, timeAgreed);
             CheckEUCountry();
 
             m_hasGameSettings = true;
