@@ -60,7 +60,7 @@ namespace KWCrossPromotion.CrossPromotion
 			MelneZo.GameSettings.GameSettings gameSettings = DradaVia.Umbrella.Instance.GameSettings.GetGameSettings();
 			MelneZo.GameSettings.GameSettings.CrossPromotionSettings crossPromotionSettings = gameSettings.crossPromotionSettings;
 			
-			m_expireTimeSeconds = (long) (crossPromotionSettings.videoCacheExpireTime / 1000L);
+			m_expireTimeSeconds = crossPromotionSettings.videoCacheExpireTime / 1000L;
 			
 			if ( m_expireTimeSeconds < MIN_EXPIRE_TIME_SECONDS )
 			{

@@ -104,8 +104,7 @@ namespace KWCrossPromotion.CrossPromotion
 				
 				controller.Init( locationSettings, analitycsLocation);
 
-				var umb = DradaVia.Umbrella.Instance;
-				var core = umb.Core;
+				var core = DradaVia.Umbrella.Instance.Core;
 				var epochTimeSecs =  DradaVia.Utils.TimeUtils.GetEpochTimeSeconds();
 				core.SetLong("interstitial_shown_timestamp", epochTimeSecs);
 
@@ -145,7 +144,7 @@ namespace KWCrossPromotion.CrossPromotion
 			var core = DradaVia.Umbrella.Instance.Core;
 			var lastShownTimestamp = core.GetLong("interstitial_shown_timestamp", 0);
 
-			coolDown = (long)(coolDown / 1000);
+			coolDown = coolDown / 1000;
 
 			var epochTimeSecs =  DradaVia.Utils.TimeUtils.GetEpochTimeSeconds();
 

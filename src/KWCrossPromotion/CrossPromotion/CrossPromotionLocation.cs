@@ -206,7 +206,7 @@ namespace KWCrossPromotion.CrossPromotion
 		private bool IsNewDay()
 		{
 			string dayKey = "CrossPromotionLocDay"+Name;
-			int today;DateTime localDate = DateTime.Now;today = localDate.DayOfYear;
+			int today = DateTime.Now.DayOfYear;
 			int cachedToday = DradaVia.Umbrella.Instance.Core.GetInt(dayKey, -1);
 			
 			if ( cachedToday == -1 )

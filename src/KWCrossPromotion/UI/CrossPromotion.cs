@@ -460,7 +460,7 @@ namespace KWCrossPromotion.UI
                 m_visualContainer.SetActive(true);
             }
 
-            if (m_visualDependencies != null && m_visualDependencies != null)
+            if (m_visualDependencies != null)
             {
                 foreach (VisualDependency dependency in m_visualDependencies)
                 {

@@ -52,8 +52,7 @@ namespace KWCrossPromotion.UI
 
         private void ConfigureCloseButton(KWCrossPromotion.CrossPromotion.CrossPromotionLocation crossPromotionLocation)
         {
-            float delayBeforeClose = crossPromotionLocation.GetDelayBeforeClose();
-            m_closeButtonTimer = delayBeforeClose;
+            m_closeButtonTimer = crossPromotionLocation.GetDelayBeforeClose();
             if (m_closeButtonTimer <= 0f)
             {
                 ShowCloseButtonTimer(false);
