@@ -27,8 +27,7 @@ namespace GameRequests
 
 			options.UpdateArgs(request.requestData.args);
 
-			string groupId = options.requestGroupId;
-			Umbrella.Instance.Server.AddRequest(request, groupId, errorCallback, successCallback, cacheCallback, options.cacheTimeOut, -1f);
+			Umbrella.Instance.Server.AddRequest(request, options.requestGroupId, errorCallback, successCallback, cacheCallback, options.cacheTimeOut, -1f);
 		}
 	}
 }
