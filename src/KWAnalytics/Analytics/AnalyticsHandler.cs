@@ -1,6 +1,6 @@
 /*
- * Sends the game's analytics events. The analytics service is not here: this stands in for it by
- * writing each event, with its parameters, to the log (Debug.Log).
+ * Sends the game's analytics events. No analytics service is connected: each event, with its
+ * parameters, is written to the log (Debug.Log).
  */
 using UnityEngine;
 
