@@ -36,12 +36,12 @@ public class GameScreen : DradaVia.UI.Screen
 
     private bool m_skipThisLevel = true;
     private UIAnimator m_animator;
-    private Animator m_retyrButtonAnim;
+    private Animator m_retryButtonAnim;
     private Coroutine m_timeout;
 
     private bool m_ftue = false;
     private bool m_levelCompleted = false;
-    private bool m_fute01 = false;
+    private bool m_ftue01 = false;
 
     private static bool s_failed = false;
 
@@ -49,7 +49,7 @@ public class GameScreen : DradaVia.UI.Screen
     {
         m_animator = GetComponent<UIAnimator>();
 
-        m_retyrButtonAnim = m_retryButton.gameObject.GetComponentInChildren<Animator>();
+        m_retryButtonAnim = m_retryButton.gameObject.GetComponentInChildren<Animator>();
 
         m_levelNumber.text = string.Format(Umbrella.Instance.Localisation.GetLocalisedString("Generic.Level"),
             LevelManager.Instance.DisplayWorld);
@@ -91,15 +91,15 @@ public class GameScreen : DradaVia.UI.Screen
 
     private void CheckTips()
     {
-        var levels = Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.tipTriggers;
+        var tipTriggers = Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.tipTriggers;
         string sceneName = "SceneName:" + MonoSingleton<LevelManager>.Instance.GetCurrentSceneName();
 
-        if (sceneName == levels.tipMultiEnemy)
+        if (sceneName == tipTriggers.tipMultiEnemy)
         {
             m_tip.gameObject.SetActive(true);
             m_tip.text = Umbrella.Instance.Localisation.GetLocalisedString("Tutorial.UnlimitedBullets");
         }
-        else if (sceneName == levels.tipSelfShot)
+        else if (sceneName == tipTriggers.tipSelfShot)
         {
             m_tip.gameObject.SetActive(true);
             m_tip.text = Umbrella.Instance.Localisation.GetLocalisedString("Tutorial.EnemiesHitThemselves");
@@ -109,26 +109,26 @@ public class GameScreen : DradaVia.UI.Screen
     private bool CheckFTUE(bool showInputFTUEHand = true)
     {
         m_ftue = true;
-        var levels = Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.ftueTriggers;
+        var ftueTriggers = Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.ftueTriggers;
         string sceneName = "SceneName:" + MonoSingleton<LevelManager>.Instance.GetCurrentSceneName();
-        string aniamtionToPlay = null;
+        string animationToPlay = null;
 
-        if (sceneName == levels.FTUE1)
+        if (sceneName == ftueTriggers.FTUE1)
         {
-            m_fute01 = true;
-            aniamtionToPlay = ANIM_FTUE01;
+            m_ftue01 = true;
+            animationToPlay = ANIM_FTUE01;
         }
-        else if (sceneName == levels.FTUE2)
+        else if (sceneName == ftueTriggers.FTUE2)
         {
-            aniamtionToPlay = ANIM_FTUE02;
+            animationToPlay = ANIM_FTUE02;
         }
-        else if (sceneName == levels.FTUE3)
+        else if (sceneName == ftueTriggers.FTUE3)
         {
-            aniamtionToPlay = ANIM_FTUE03;
+            animationToPlay = ANIM_FTUE03;
         }
-        else if (sceneName == levels.FTUE4)
+        else if (sceneName == ftueTriggers.FTUE4)
         {
-            aniamtionToPlay = ANIM_FTUE04;
+            animationToPlay = ANIM_FTUE04;
         }
         else
         {
@@ -139,7 +139,7 @@ public class GameScreen : DradaVia.UI.Screen
         {
             GameManager.Instance.GameState = GameStates.STATE_MENU;
             m_FTUE.SetActive(true);
-            m_pasiveFTUEAnimator.PlayAnimation(aniamtionToPlay, null, 0);
+            m_pasiveFTUEAnimator.PlayAnimation(animationToPlay, null, 0);
             GameplayEvents.SendShowFTUEHand(false);
         }
 
@@ -229,7 +229,7 @@ public class GameScreen : DradaVia.UI.Screen
 
         if (!MonoSingleton<LevelManager>.Instance.IsLevelBoss)
         {
-            m_retyrButtonAnim.speed = 0;
+            m_retryButtonAnim.speed = 0;
 
             StartCoroutine(DelaySuccess(StageComplete));
         }
@@ -368,9 +368,9 @@ public class GameScreen : DradaVia.UI.Screen
         }
     }
 
-    private void HandleAfterSkipReward(AdsManager.VideoResult arg0)
+    private void HandleAfterSkipReward(AdsManager.VideoResult result)
     {
-        switch (arg0)
+        switch (result)
         {
             case AdsManager.VideoResult.Finished:
             {
@@ -408,7 +408,7 @@ public class GameScreen : DradaVia.UI.Screen
 
         m_skipThisLevel = false;
 
-        m_retyrButtonAnim.speed = 1;
+        m_retryButtonAnim.speed = 1;
         m_retryButton.interactable = true;
     }
 
