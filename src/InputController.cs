@@ -105,7 +105,6 @@ public class InputController : MonoBehaviour
         if (Input.GetMouseButton(0) && m_down)
         {
             var gameSettings = Ellavio.GetGameSettings();
-            Vector3 movmentVector = Input.mousePosition;
 
             //Has this player actually made a swipe? Only blink FTUE hand then 
             m_tapTimer += Time.deltaTime;
@@ -150,8 +149,7 @@ public class InputController : MonoBehaviour
             {
                 int idx = m_angleIndex - nFrames;
                 if (idx < 0) { idx += nFrames; }
-                var qt = m_prevAngles[idx];
-                transform.rotation = qt;
+                transform.rotation = m_prevAngles[idx];
             }
 
             if (!s_hasShot && m_tapTimer < TAP_SHOOT_DELAY && Mathf.Abs(m_lastPosition.x - m_startPosition.x) / Screen.width < DRAG_DISTANCE)
@@ -207,9 +205,9 @@ public class InputController : MonoBehaviour
     {
         Vector3 euler = transform.localRotation.eulerAngles;
         {
-            float yaw0 = euler.y;
-            yaw0 = Mathf.Round(yaw0 / m_snapAngle) * m_snapAngle;
-            euler.y = yaw0;
+            float yaw = euler.y;
+            yaw = Mathf.Round(yaw / m_snapAngle) * m_snapAngle;
+            euler.y = yaw;
             transform.localRotation = Quaternion.Euler(euler);
         }
     }
