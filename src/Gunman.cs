@@ -135,7 +135,7 @@ public class Gunman : MonoBehaviour, IDamageable
                 m_protectNotice.SetActive(!isFirstLevel);
                 if (!isFirstLevel)
                 {
-                    StartCoroutine(HideProtectNottice());
+                    StartCoroutine(HideProtectNotice());
                 }
                 LevelManager.Instance.RegisterPlayerGunman(this);
             }
@@ -222,11 +222,11 @@ public class Gunman : MonoBehaviour, IDamageable
         if (m_civilian)
         {
             m_protectNotice.SetActive(true);
-            StartCoroutine(HideProtectNottice());
+            StartCoroutine(HideProtectNotice());
         }
         m_canShoot = true;
     }
-    private IEnumerator HideProtectNottice()
+    private IEnumerator HideProtectNotice()
     {
         float delay = DradaVia.Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.protectNoticeDelay / 1000.0f;
         if (LevelManager.Instance.Level > 0)
@@ -252,9 +252,9 @@ public class Gunman : MonoBehaviour, IDamageable
 
         if (m_isBoss)
         {
-            int lvl = LevelManager.Instance.World;
-            int _hatIndex = lvl % m_hats.childCount;
-            int _faceIndex = lvl % m_faceDeco.childCount;
+            int world = LevelManager.Instance.World;
+            int _hatIndex = world % m_hats.childCount;
+            int _faceIndex = world % m_faceDeco.childCount;
             m_hats.GetChild(_hatIndex).gameObject.SetActive(true);
             m_faceDeco.GetChild(_faceIndex).gameObject.SetActive(true);
         }
@@ -406,7 +406,7 @@ public class Gunman : MonoBehaviour, IDamageable
         {
            
             m_protectNotice.SetActive(false);            
-            UI.Screen _gameOverPopup = GameScreenManager.ReplaceScreen(GameScreenManager.ScreenID.GAME_OVER, false);
+            GameScreenManager.ReplaceScreen(GameScreenManager.ScreenID.GAME_OVER, false);
             ResetGunmanConfig();
             GameplayEvents.SendLevelFailedEvent();
             s_gameOver = true;
