@@ -14,7 +14,7 @@ public class Gun : MonoBehaviour
 {
     private const float RANGE = 100f;
     private const float SHOT_FORCE = 1000f;
-    private const int DEAD_LAYER = 9;
+    public const int DEAD_LAYER = 9;
 
     private bool m_aimingPerson;
 

@@ -400,7 +400,7 @@ public class Gunman : MonoBehaviour, IDamageable
         }
         m_bulletSprites.Clear();
 
-        SetGunmanLayer_Recursive(this.gameObject, 9);
+        SetGunmanLayer_Recursive(this.gameObject, Gun.DEAD_LAYER);
 
         if (m_civilian)
         {
