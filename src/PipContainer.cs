@@ -36,17 +36,17 @@ public class PipContainer : MonoBehaviour
             m_pips[i].GetComponent <UIAnimator>().PlayAnimation(isFilled ? (isFinal ? ANIM_BOSSFILL : ANIM_FILL) : (isFinal ? ANIM_BOSSEMPTY : ANIM_EMPY), null);
         }
 
-        GameplayEvents.PipNotification += GameplayEvents_LevelComplete;
-        GameplayEvents.ResetLevelEvent += GameplayEvents_LevelFailedEvent;
+        GameplayEvents.PipNotification += GameplayEvents_PipNotification;
+        GameplayEvents.ResetLevelEvent += GameplayEvents_ResetLevelEvent;
     }
 
     private void OnDestroy()
     {
-        GameplayEvents.PipNotification -= GameplayEvents_LevelComplete;
-        GameplayEvents.ResetLevelEvent -= GameplayEvents_LevelFailedEvent;
+        GameplayEvents.PipNotification -= GameplayEvents_PipNotification;
+        GameplayEvents.ResetLevelEvent -= GameplayEvents_ResetLevelEvent;
     }
 
-    private void GameplayEvents_LevelComplete()
+    private void GameplayEvents_PipNotification()
     {
         m_pips[m_pipIndex].GetComponent<UIAnimator>().PlayAnimation(m_pipIndex == m_pips.Length - 1 ? ANIM_BOSSFILL : ANIM_FILL, null);
         if (m_pipIndex != m_pips.Length - 1)
@@ -56,7 +56,7 @@ public class PipContainer : MonoBehaviour
         m_pipIndex++;
     }
 
-    private void GameplayEvents_LevelFailedEvent()
+    private void GameplayEvents_ResetLevelEvent()
     {
         bool shouldReset = Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.onLoseResetWorld;
         if (shouldReset)
