@@ -43,7 +43,7 @@ public class FTUEinteractive : MonoBehaviour
 		m_textAnimator.PlayAnimation(ANIM_IN, null, 0, false);
 	}
 
-	void TapToSHoot()
+	void TapToShoot()
 	{
 		m_text.text = Umbrella.Instance.Localisation.GetLocalisedString("Tutorial.TapToShoot");
 		m_animator.PlayAnimation(ANIM_FTUEHANDTOUCH, null, 0, false);
@@ -55,11 +55,11 @@ public class FTUEinteractive : MonoBehaviour
 		gameObject.SetActive(false);
 	}
 
-	void GameplayEvents_AimingPerson(bool boolean)
+	void GameplayEvents_AimingPerson(bool aiming)
     {
-		if (boolean)
+		if (aiming)
         {
-			TapToSHoot();
+			TapToShoot();
         } else
         {
 			MoveToAim();
