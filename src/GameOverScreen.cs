@@ -171,7 +171,7 @@ public class GameOverScreen : UI.Screen
 		int worldId = LevelManager.Instance.World + 1;
 		int levelId = LevelManager.Instance.Level + 1;
 		bool isBoss = LevelManager.Instance.IsLevelBoss;
-		int totalEnemis = LevelManager.Instance.CountLevelEnemies();
+		int totalEnemies = LevelManager.Instance.CountLevelEnemies();
 		int totalPlayers = LevelManager.Instance.CountLevelPlayers();
 		float timeLasted = LevelManager.Instance.TimeSinceLevelLoaded();
 		ProjectCosmeticScriptable cosmetic = ProjectCosmetics.Instance.GetEquippedCosmetic();
@@ -183,7 +183,7 @@ public class GameOverScreen : UI.Screen
 			new AnalyticsHandler.Param("level_id", (levelId)),
 			new AnalyticsHandler.Param("status", "fail"),
 			new AnalyticsHandler.Param("level_type", (isBoss? "boss" : "normal")),
-			new AnalyticsHandler.Param("total_enemies", (totalEnemis)),
+			new AnalyticsHandler.Param("total_enemies", (totalEnemies)),
 			new AnalyticsHandler.Param("total_players", (totalPlayers)),
 			new AnalyticsHandler.Param("time", (int)timeLasted ),
 			new AnalyticsHandler.Param("level_description", LevelManager.Instance.GetLevelClientID()),
