@@ -52,7 +52,7 @@ namespace PrilaLia
         /// <summary>
         /// Start of the current scenario, used as the zero end of CalculateProgress.
         /// </summary>
-        Vector3 m_firsPosition = Vector3.zero;
+        Vector3 m_firstPosition = Vector3.zero;
 
         /// <summary>
         /// Both keyed by scenario index: the scene names loaded for it and the chunk components
@@ -66,7 +66,7 @@ namespace PrilaLia
         Dictionary<int, int> m_levelSizes = new Dictionary<int, int>();
 
         public static Vector3 NextChunkPosition => MonoSingleton<ScenarioManager>.s_instance.m_lastPosition;
-        public static Vector3 CurrentChunkPosition => MonoSingleton<ScenarioManager>.s_instance.m_firsPosition;
+        public static Vector3 CurrentChunkPosition => MonoSingleton<ScenarioManager>.s_instance.m_firstPosition;
 
         public void CleanScenario(int index, Action callback)
         {
@@ -85,12 +85,12 @@ namespace PrilaLia
         /// </summary>
         public float CalculateProgress(float position)
         {
-            if (m_lastPosition.y == 0 && m_firsPosition.y == 0)
+            if (m_lastPosition.y == 0 && m_firstPosition.y == 0)
             {
                 return 0;
             }
 
-            return (position - m_firsPosition.y) / (m_lastPosition.y - m_firsPosition.y);
+            return (position - m_firstPosition.y) / (m_lastPosition.y - m_firstPosition.y);
         }
 
         /// <summary>
@@ -196,13 +196,13 @@ namespace PrilaLia
             if (resetPosition)
             {
                 m_lastPosition = Vector3.zero;
-                m_firsPosition = Vector3.zero;
+                m_firstPosition = Vector3.zero;
             }
             else
             {
                 // Without a reset the new scenario starts where the previous one ended, so levels
                 // chain in world space.
-                m_firsPosition = m_lastPosition;
+                m_firstPosition = m_lastPosition;
             }
 
             // Applied before the starter chunk wakes, so the starter is placed this offset past
@@ -336,11 +336,11 @@ namespace PrilaLia
             if (resetPosition)
             {
                 m_lastPosition = Vector3.zero;
-                m_firsPosition = Vector3.zero;
+                m_firstPosition = Vector3.zero;
             }
             else
             {
-                m_firsPosition = m_lastPosition;
+                m_firstPosition = m_lastPosition;
             }
 
             LoadChunk(sceneName, scenarioIndex);
@@ -422,16 +422,16 @@ namespace PrilaLia
                 }
 
                 //Reorganize the numbers randomly, so we do not get SnapShots this way
-                int size2 = m_difficultyArray.Length;
+                int remaining = m_difficultyArray.Length;
                 // Fisher-Yates shuffle: each slot from the end is swapped with a random slot at or
                 // before it.
-                while (size2 > 1)
+                while (remaining > 1)
                 {
-                    int i = UnityEngine.Random.Range(0, size2);
-                    size2--;
+                    int i = UnityEngine.Random.Range(0, remaining);
+                    remaining--;
 
-                    int value = m_difficultyArray[size2];
-                    m_difficultyArray[size2] = m_difficultyArray[i];
+                    int value = m_difficultyArray[remaining];
+                    m_difficultyArray[remaining] = m_difficultyArray[i];
                     m_difficultyArray[i] = value;
                 }
             }
