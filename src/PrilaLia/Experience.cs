@@ -54,10 +54,10 @@ namespace PrilaLia
                 // XP and gives 20 / 250 = 0.08.
                 if ( m_accumulativeXP )
                 {
-                    return (float) ( m_currentXP - m_lastXPTarget ) / (float) ( m_currentXPTarget - m_lastXPTarget );
+                    return (float) ( m_currentXP - m_lastXPTarget ) / ( m_currentXPTarget - m_lastXPTarget );
                 }
 
-                return (float) m_currentXP / (float) m_currentXPTarget;
+                return (float) m_currentXP / m_currentXPTarget;
             }
         }
 
