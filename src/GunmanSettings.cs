@@ -20,8 +20,6 @@ public class GunmanSettings : MonoSingleton<GunmanSettings>
 
     public Material GetMaterialForColour(Colours colour)
     {
-        int _index = (int)colour;
-
-        return m_gunmanColours[_index];
+        return m_gunmanColours[(int)colour];
     }
 }
