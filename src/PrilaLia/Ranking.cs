@@ -73,8 +73,8 @@ namespace PrilaLia
 
         public int Compare(RankedPlayer x, RankedPlayer y)
         {
-            int pointsComparation = y.Points.CompareTo(x.Points);
-            if (pointsComparation==0) {
+            int pointsComparison = y.Points.CompareTo(x.Points);
+            if (pointsComparison==0) {
                 if (x==y) return 0;  //Two instance of the same element are equal
 
                 if (x.IsLocalPlayer) {
@@ -86,7 +86,7 @@ namespace PrilaLia
                 }
                 return y.Name.CompareTo(x.Name);    //We don't want to see switches between bots with same score
             }
-            return pointsComparation;
+            return pointsComparison;
         }
 
     }   // class Ranking
