@@ -1,8 +1,6 @@
 using DradaVia;
-using DradaVia.Stats;
 using DradaVia.Utils;
 using PrilaLia;
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -88,8 +86,7 @@ public class LevelManager : MonoSingleton<LevelManager>
     public void CompleteLevel()
     {
         //Record play
-        UseStatsManager iUseStatsManager = DradaVia.Umbrella.Instance.Core.GetUseStats();
-        iUseStatsManager.RecordANewPlay();
+        DradaVia.Umbrella.Instance.Core.GetUseStats().RecordANewPlay();
         DradaVia.Umbrella.Instance.Rating.TryShowRatingPopUp();
 
         GameplayEvents.SendLevelCompleteEvent();
@@ -112,7 +109,7 @@ public class LevelManager : MonoSingleton<LevelManager>
 
             bool isWorldBoss = m_level == (m_currentWorld.Scenes.Count - 1);
 
-            m_camera.TransitionToNextLevel(new Action(CleanPreviousLevel) ,isWorldBoss);
+            m_camera.TransitionToNextLevel(CleanPreviousLevel, isWorldBoss);
         }
     }
 
