@@ -38,19 +38,19 @@ public class WorldsData : LevelServer.IDelegate
         m_levelServer.GetLevels();
     }
 
-    public World GetWorld(int level)
+    public World GetWorld(int world)
     {
-        int newLevel = level;
+        int worldIndex = world;
         int repeatXLevels = Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.repeatLastXLevels;
-        while (newLevel >= m_worlds.Count)
+        while (worldIndex >= m_worlds.Count)
         {
-            newLevel -= repeatXLevels;
+            worldIndex -= repeatXLevels;
         }
-        if (newLevel < 0)
+        if (worldIndex < 0)
         {
-            newLevel = 0;
+            worldIndex = 0;
         }
-        return m_worlds[newLevel];
+        return m_worlds[worldIndex];
     }
 
 
