@@ -31,7 +31,7 @@ public class GameOverScreen : UI.Screen
 
 	void Awake()
 	{
-		MonoSingleton<GameManager>.Instance.GameState = GameStates.STATE_MENU;
+		GameManager.Instance.GameState = GameStates.STATE_MENU;
 		GameOverAnalytics();
         m_oneLastChance.SetActive( false );
         m_youWereHit.SetActive( true );
@@ -59,7 +59,7 @@ public class GameOverScreen : UI.Screen
         bool oneLastChanceActive = gameSettings.gameplaySettings.oneLastChanceActive;
         int oneLastChanceMinLevel = gameSettings.gameplaySettings.oneLastChanceMinLevel;
 
-        if ( oneLastChanceActive && MonoSingleton<LevelManager>.Instance.Level >= oneLastChanceMinLevel )
+        if ( oneLastChanceActive && LevelManager.Instance.Level >= oneLastChanceMinLevel )
         {
 
             long timerMilliseconds = gameSettings.gameplaySettings.oneLastChanceTimer;
@@ -99,8 +99,8 @@ public class GameOverScreen : UI.Screen
 
 	private void OnLose()
 	{
-		int gems = MonoSingleton<GemManager>.Instance.gems;
-		MonoSingleton<ProjectCosmetics>.Instance.TryGetNextUnlock(gems, AfterUnlockingGems);
+		int gems = GemManager.Instance.gems;
+		ProjectCosmetics.Instance.TryGetNextUnlock(gems, AfterUnlockingGems);
 	}
 
 	void AfterUnlockingGems()
@@ -113,11 +113,11 @@ public class GameOverScreen : UI.Screen
 			
 			bool resetWorld = gameSettings.gameplaySettings.onLoseResetWorld;
 			if (resetWorld){
-				MonoSingleton<LevelManager>.Instance.ResetCurrentWorld();
+				LevelManager.Instance.ResetCurrentWorld();
 			}
 			else
 			{
-				MonoSingleton<LevelManager>.Instance.ResetCurrentLevel();
+				LevelManager.Instance.ResetCurrentLevel();
 			}
 		});
 	}
@@ -145,7 +145,7 @@ public class GameOverScreen : UI.Screen
 			   if (result == AdsManager.VideoResult.Finished)
 			   {
 				   GameScreenManager.ReplaceScreen(GameScreenManager.ScreenID.GAMEPLAY_SCREEN);
-				   MonoSingleton<LevelManager>.Instance.ResetCurrentLevel();
+				   LevelManager.Instance.ResetCurrentLevel();
 				   OneLastChanceAnalytics();
 			   }
 			   else if (result == AdsManager.VideoResult.FailedNoInternet)

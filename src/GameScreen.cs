@@ -92,7 +92,7 @@ public class GameScreen : DradaVia.UI.Screen
     private void CheckTips()
     {
         var tipTriggers = Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.tipTriggers;
-        string sceneName = "SceneName:" + MonoSingleton<LevelManager>.Instance.GetCurrentSceneName();
+        string sceneName = "SceneName:" + LevelManager.Instance.GetCurrentSceneName();
 
         if (sceneName == tipTriggers.tipMultiEnemy)
         {
@@ -110,7 +110,7 @@ public class GameScreen : DradaVia.UI.Screen
     {
         m_ftue = true;
         var ftueTriggers = Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.ftueTriggers;
-        string sceneName = "SceneName:" + MonoSingleton<LevelManager>.Instance.GetCurrentSceneName();
+        string sceneName = "SceneName:" + LevelManager.Instance.GetCurrentSceneName();
         string animationToPlay = null;
 
         if (sceneName == ftueTriggers.FTUE1)
@@ -191,7 +191,7 @@ public class GameScreen : DradaVia.UI.Screen
     private void SkipCheck()
     {
         int skipCap = Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.skipFailCount;
-        if (MonoSingleton<LevelManager>.Instance.LevelSkipCount >= skipCap &&
+        if (LevelManager.Instance.LevelSkipCount >= skipCap &&
             Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.skipEnabled)
         {
             ShowSkipButton();
@@ -227,7 +227,7 @@ public class GameScreen : DradaVia.UI.Screen
         m_tip.gameObject.SetActive(false);
         m_retryButton.interactable = false;
 
-        if (!MonoSingleton<LevelManager>.Instance.IsLevelBoss)
+        if (!LevelManager.Instance.IsLevelBoss)
         {
             m_retryButtonAnim.speed = 0;
 
@@ -245,7 +245,7 @@ public class GameScreen : DradaVia.UI.Screen
     private void LevelComplete()
     {
         m_levelComplete.gameObject.SetActive(true);
-        m_levelComplete.PlayLevelCompleteAnimation(MonoSingleton<LevelManager>.Instance.NextLevel);
+        m_levelComplete.PlayLevelCompleteAnimation(LevelManager.Instance.NextLevel);
     }
 
     private void StageComplete()
@@ -255,7 +255,7 @@ public class GameScreen : DradaVia.UI.Screen
         {
             Umbrella.Instance.Ads.ShowInterstitialAd("interstitial_end_level");
             m_stageComplete.gameObject.SetActive(false);
-            MonoSingleton<LevelManager>.Instance.NextLevel();
+            LevelManager.Instance.NextLevel();
         });
     }
 
@@ -298,7 +298,7 @@ public class GameScreen : DradaVia.UI.Screen
         {
             Umbrella.Instance.Ads.ShowInterstitialAd("interstitial_retry", delegate()
             {
-                MonoSingleton<LevelManager>.Instance.ResetCurrentLevel();
+                LevelManager.Instance.ResetCurrentLevel();
                 GameplayEvents.SendShowFTUEHand(true);
                 FadeOut();
                 CheckFTUE();
@@ -374,7 +374,7 @@ public class GameScreen : DradaVia.UI.Screen
         {
             case AdsManager.VideoResult.Finished:
             {
-                MonoSingleton<LevelManager>.Instance.SkipLevel();
+                LevelManager.Instance.SkipLevel();
                 HideSkipButton();
                 GameplayEvents.SendShowFTUEHand(false);
                 SkipLevelAnalytics();
@@ -454,7 +454,7 @@ public class GameScreen : DradaVia.UI.Screen
             }
         }
 
-        var cosmetic = MonoSingleton<ProjectCosmetics>.Instance.GetEquippedCosmetic();
+        var cosmetic = ProjectCosmetics.Instance.GetEquippedCosmetic();
 
         Umbrella.Instance.Analytics.SendEvent(GunPuzzleAnalyticEvents.GAME_OVER_STATS,
             new KWAnalytics.Analytics.AnalyticsHandler.Param("world_id", world.ToString()),
@@ -467,7 +467,7 @@ public class GameScreen : DradaVia.UI.Screen
             new KWAnalytics.Analytics.AnalyticsHandler.Param("total_players", players),
             new KWAnalytics.Analytics.AnalyticsHandler.Param("time", time),
             new KWAnalytics.Analytics.AnalyticsHandler.Param("level_description",
-                MonoSingleton<LevelManager>.Instance.GetLevelClientID()),
+                LevelManager.Instance.GetLevelClientID()),
             new KWAnalytics.Analytics.AnalyticsHandler.Param("world_number",
                 world),
             new KWAnalytics.Analytics.AnalyticsHandler.Param("level_number", level),

@@ -20,14 +20,14 @@ public class PipContainer : MonoBehaviour
 
     void Awake()
     {
-        int count = MonoSingleton<LevelManager>.Instance.GetCurrentWorldLevelCount();
+        int count = LevelManager.Instance.GetCurrentWorldLevelCount();
         m_pips = new GameObject[count];
         for (int i = 0; i < count; i++)
         {
             m_pips[i] = Instantiate(m_pipModel, transform);
         }
 
-        m_pipIndex = MonoSingleton<LevelManager>.Instance.Level;
+        m_pipIndex = LevelManager.Instance.Level;
 
         for (int i = 0; i < m_pips.Length; i++)
         {
@@ -61,7 +61,7 @@ public class PipContainer : MonoBehaviour
         bool shouldReset = Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.onLoseResetWorld;
         if (shouldReset)
         {
-            m_pipIndex = MonoSingleton<LevelManager>.Instance.Level;
+            m_pipIndex = LevelManager.Instance.Level;
             for (int i = 0; i < m_pips.Length; i++)
             {
                 bool isFilled = i < m_pipIndex;

@@ -33,7 +33,7 @@ namespace PrilaLia
             // chunk goes.
             this.transform.position = ScenarioManager.NextChunkPosition;
 
-            MonoSingleton<ScenarioManager>.Instance.RegisterChunk(this);
+            ScenarioManager.Instance.RegisterChunk(this);
         }
 
         void HandleCleanChunks()

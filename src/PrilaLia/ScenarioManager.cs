@@ -65,8 +65,8 @@ namespace PrilaLia
         /// </summary>
         Dictionary<int, int> m_levelSizes = new Dictionary<int, int>();
 
-        public static Vector3 NextChunkPosition => MonoSingleton<ScenarioManager>.s_instance.m_lastPosition;
-        public static Vector3 CurrentChunkPosition => MonoSingleton<ScenarioManager>.s_instance.m_firstPosition;
+        public static Vector3 NextChunkPosition => s_instance.m_lastPosition;
+        public static Vector3 CurrentChunkPosition => s_instance.m_firstPosition;
 
         public void CleanScenario(int index, Action callback)
         {
