@@ -63,10 +63,10 @@ public class Gunman : MonoBehaviour, IDamageable
 
     private void HitVFX(Vector3 hitPos)
     {
-        GameObject _tmp = ProjectCosmetics.Instance.GetVFXForCurrentCosmetic();
-        if (_tmp != null)
+        GameObject _vfx = ProjectCosmetics.Instance.GetVFXForCurrentCosmetic();
+        if (_vfx != null)
         {
-            Instantiate(_tmp, hitPos, Quaternion.identity, m_body.rootBone);
+            Instantiate(_vfx, hitPos, Quaternion.identity, m_body.rootBone);
         }
     }
 
