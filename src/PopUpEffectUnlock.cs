@@ -60,7 +60,7 @@ public class PopUpEffectUnlock : PopUpBase
     public void AnimEventCountdown()
     {
         m_coundDownValue.Countdown();
-        MonoSingleton<GemManager>.Instance.SpendGems(m_cost);
+        GemManager.Instance.SpendGems(m_cost);
         Umbrella.Instance.Audio.PlaySFX(Umbrella.Instance.Audio.AudioSoundList.Gems);
     }
 

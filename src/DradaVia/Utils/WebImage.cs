@@ -18,7 +18,7 @@ namespace DradaVia.Utils
 
         public static void Request(string url, Action<ServerImage> onSuccess, Action<string> onFail, Action<ProgressResponse> onProgress, string group, long timeout = 0)
         {
-            MonoSingleton<CoroutineHelper>.Instance.StartCoroutine(Download(url, onSuccess, onFail, onProgress, group, timeout));
+            CoroutineHelper.Instance.StartCoroutine(Download(url, onSuccess, onFail, onProgress, group, timeout));
         }
 
         internal static IEnumerator Download(string url, Action<ServerImage> onSuccess, Action<string> onFail, Action<ProgressResponse> onProgress, string group, long timeout)

@@ -350,7 +350,7 @@ namespace FensaTec.Ads
 
             if (m_skippedWaitCoroutine != null)
             {
-                MonoSingleton<CoroutineHelper>.Instance.StopCoroutine(m_skippedWaitCoroutine);
+                CoroutineHelper.Instance.StopCoroutine(m_skippedWaitCoroutine);
                 m_skippedWaitCoroutine = null;
                 m_rewardAdClosed = false;
                 m_rewardAdRewarded = false;
@@ -427,7 +427,7 @@ namespace FensaTec.Ads
         {
             if (m_firstTimeBannerInit)
             {
-                MonoSingleton<CoroutineHelper>.Instance.StartCoroutine(WaitLoadBanner());
+                CoroutineHelper.Instance.StartCoroutine(WaitLoadBanner());
                 return;
             }
             
@@ -535,10 +535,10 @@ namespace FensaTec.Ads
             m_bannerLoadingOrShowing = false;
             if (m_waitLoadBannerCoroutine != null)
             {
-                MonoSingleton<CoroutineHelper>.Instance.StopCoroutine(m_waitLoadBannerCoroutine);
+                CoroutineHelper.Instance.StopCoroutine(m_waitLoadBannerCoroutine);
             }
             m_waitLoadBannerCoroutine = WaitLoadBanner();
-            MonoSingleton<CoroutineHelper>.Instance.StartCoroutine(m_waitLoadBannerCoroutine);
+            CoroutineHelper.Instance.StartCoroutine(m_waitLoadBannerCoroutine);
         }
 
         private IEnumerator WaitLoadInterstitial()
@@ -653,7 +653,7 @@ namespace FensaTec.Ads
         private void InterstitialLoadFailedEvent(string error)
         {
             CallInterstitialCallback();
-            MonoSingleton<CoroutineHelper>.Instance.StartCoroutine(WaitLoadInterstitial());
+            CoroutineHelper.Instance.StartCoroutine(WaitLoadInterstitial());
         }
 
         private void InterstitialShowSuccessEvent()
@@ -782,7 +782,7 @@ namespace FensaTec.Ads
                 OnAdFinished();
                 m_rewardAdClosed = true;
                 m_skippedWaitCoroutine = WaitRewardAdSkipped();
-                MonoSingleton<CoroutineHelper>.Instance.StartCoroutine(m_skippedWaitCoroutine);
+                CoroutineHelper.Instance.StartCoroutine(m_skippedWaitCoroutine);
             }
         }
 

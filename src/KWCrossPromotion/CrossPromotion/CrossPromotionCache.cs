@@ -83,7 +83,7 @@ namespace KWCrossPromotion.CrossPromotion
             if (!string.IsNullOrEmpty(url) && !IsVideoCached(url, true))
             {
                 string format = Path.GetExtension(url.Split('?')[0]).TrimStart('.');
-                MonoSingleton<CoroutineHelper>.Instance.StartCoroutine(DownloadVideo(url, format));
+                CoroutineHelper.Instance.StartCoroutine(DownloadVideo(url, format));
             }
 		}
 		
