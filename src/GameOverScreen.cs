@@ -2,7 +2,6 @@ using UnityEngine;
 
 using DradaVia;
 using DradaVia.Audio;
-using DradaVia.Utils;
 using DradaVia.UI;
 
 using MelneZo.GameSettings;

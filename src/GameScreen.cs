@@ -2,7 +2,6 @@ using System.Collections;
 using FensaTec.Ads;
 using DradaVia;
 using DradaVia.UI;
-using DradaVia.Utils;
 using PrilaLia;
 using UnityEngine;
 using UnityEngine.UI;

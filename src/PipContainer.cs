@@ -1,6 +1,5 @@
 using DradaVia;
 using DradaVia.UI;
-using DradaVia.Utils;
 using PrilaLia;
 using UnityEngine;
 

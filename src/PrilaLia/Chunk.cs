@@ -3,7 +3,6 @@
  * and registers itself. Registering advances that position past this chunk's end point, so chunks
  * chain one after another.
  */
-using DradaVia.Utils;
 using UnityEngine;
 
 namespace PrilaLia
